@@ -49,7 +49,7 @@ internal sealed class SchoolContext : ISchoolContext
             return new SchoolBranding(
                 SchoolName: row.Name,
                 LogoUrl: row.LogoPath,
-                CultureCode: cfg.LanguageCode,
+                LanguageCode: cfg.LanguageCode,
                 IsRtl: cfg.IsRtl,
                 DarkNavbar: cfg.NavbarTheme == LMS.Domain.Enums.NavbarTheme.Dark,
                 HeaderColor: cfg.HeaderColor,

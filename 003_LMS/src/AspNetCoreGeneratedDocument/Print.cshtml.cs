@@ -19,7 +19,6 @@ using Microsoft.EntityFrameworkCore;
 #nullable disable
     using global::LMS.Domain.Entities;
     using global::LMS.Domain.Enums;
-    using global::LMS.Domain.Utilities;
     using global::Microsoft.AspNetCore.Builder;
     using global::Microsoft.AspNetCore.Hosting;
     using global::Microsoft.AspNetCore.Http;

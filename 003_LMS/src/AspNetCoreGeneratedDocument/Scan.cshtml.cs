@@ -15,7 +15,6 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Razor.Runtime.TagHelpers;
     using Microsoft.AspNetCore.Mvc.Razor;
     using Microsoft.AspNetCore.Mvc.Razor.TagHelpers;
-    using LMS.Application.Users;
     using LMS.Domain;
     using LMS.Domain.Entities;
     using LMS.Web;

@@ -38,3 +38,11 @@ public class AiMessage : TenantEntity
     /// </summary>
     public DateTime SentOn { get; set; }
 }
+
+/// <summary>One user's chat thread with the assistant.</summary>
+public class AiConversation : TenantEntity
+{
+    public string UserId { get; set; } = string.Empty;
+    public string Title { get; set; } = string.Empty;
+    public DateTime LastMessageOn { get; set; }
+}

@@ -62,3 +62,14 @@ public class AttendancePunch : TenantEntity
     public int? DeviceId { get; set; }
     public AttendanceDevice? Device { get; set; }
 }
+
+/// <summary>A biometric/card machine that pushes punches with its ApiKey.</summary>
+public class AttendanceDevice : TenantEntity
+{
+    public string Name { get; set; } = string.Empty;
+    public string? Location { get; set; }
+    public string ApiKey { get; set; } = string.Empty;
+    public bool IsActive { get; set; } = true;
+    public DateTime? LastSeenOn { get; set; }   // UTC
+    public int PunchCount { get; set; }
+}

@@ -62,3 +62,31 @@ public class LiveClass : TenantEntity
     /// <summary>Optional note shown with the link.</summary>
     public string? Message { get; set; }
 }
+
+/// <summary>A reusable SMS text with {placeholders}.</summary>
+public class SmsTemplate : TenantEntity
+{
+    public string Name { get; set; } = string.Empty;
+    public string Body { get; set; } = string.Empty;
+    public bool IsSystem { get; set; }
+}
+
+/// <summary>A one-to-one chat between two users.</summary>
+public class Conversation : TenantEntity
+{
+    public string UserAId { get; set; } = string.Empty;
+    public string UserBId { get; set; } = string.Empty;
+    public DateTime LastMessageOn { get; set; }
+    public string? LastMessagePreview { get; set; }
+}
+
+/// <summary>One message in a <see cref="Conversation"/>.</summary>
+public class ChatMessage : TenantEntity
+{
+    public int ConversationId { get; set; }
+    public Conversation Conversation { get; set; } = null!;
+    public string SenderId { get; set; } = string.Empty;
+    public string Body { get; set; } = string.Empty;
+    public DateTime SentOn { get; set; }   // UTC
+    public DateTime? ReadOn { get; set; }
+}

@@ -127,3 +127,30 @@ public class SalaryPayment : TenantEntity
     /// </summary>
     public int? LedgerEntryId { get; set; }
 }
+
+/// <summary>An income or expense head; system heads are created with the school and can't be removed.</summary>
+public class AccountHead : TenantEntity
+{
+    public string Name { get; set; } = string.Empty;
+    public AccountType Type { get; set; }
+    public bool IsSystem { get; set; }
+}
+
+/// <summary>A bank account printed on fee vouchers.</summary>
+public class Bank : TenantEntity
+{
+    public string Name { get; set; } = string.Empty;
+    public string AccountNumber { get; set; } = string.Empty;
+    public string? Address { get; set; }
+    public string? Instructions { get; set; }
+    public string? LogoPath { get; set; }
+}
+
+/// <summary>One printed line of a fee invoice.</summary>
+public class FeeInvoiceLine : TenantEntity
+{
+    public int InvoiceId { get; set; }
+    public string Description { get; set; } = string.Empty;
+    public decimal Amount { get; set; }
+    public int SortOrder { get; set; }
+}

@@ -28,3 +28,13 @@ public class IssuedCertificate : TenantEntity
     public string RenderedTitle { get; set; } = string.Empty;
     public string RenderedBody { get; set; } = string.Empty;
 }
+
+/// <summary>A certificate layout with {placeholders} in its title and body.</summary>
+public class CertificateTemplate : TenantEntity
+{
+    public string Name { get; set; } = string.Empty;
+    public string Title { get; set; } = string.Empty;
+    public string Body { get; set; } = string.Empty;
+    public RecipientType RecipientType { get; set; }
+    public bool IsSystem { get; set; }
+}

@@ -9,4 +9,6 @@ public enum AttendanceStatus
     Absent,
     Leave,
     Late,
+    HalfDay,
+    NotMarked,   // no mark recorded yet
 }

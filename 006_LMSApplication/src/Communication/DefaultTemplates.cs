@@ -46,7 +46,7 @@ public static class DefaultTemplates
             new CertificateTemplate
             {
                 SchoolId = schoolId, Name = "Experience Certificate", Title = "Experience Certificate",
-                RecipientType = RecipientType.Employee, IsSystem = true,
+                RecipientType = RecipientType.Staff, IsSystem = true,
                 Body = "This is to certify that {Name} has served {School} as {Designation}. During the period of service, " +
                        "we found him/her hardworking, honest and dedicated.\n\n{Achievement}\n\nIssued on {Date}.",
             },

@@ -95,7 +95,7 @@ public static class FeeCalculator
         i.Paid += reducesInvoice;
         // Any balance left, however small, leaves the invoice PartiallyPaid; an exact or
         // near-exact payment marks it Paid.
-        i.Status = Balance(i) <= 0m ? InvoiceStatus.Paid : InvoiceStatus.PartiallyPaid;
+        i.Status = Balance(i) <= 0m ? InvoiceStatus.Paid : InvoiceStatus.Partial;
         return i.Status;
     }
 
@@ -110,12 +110,12 @@ public static class FeeCalculator
         // Paid invoices and ones already marked Arrears are skipped, so running this twice never
         // carries the same balance forward again.
         foreach (var inv in earlierOpenInvoices.Where(i => i.Status is InvoiceStatus.Unpaid
-                                                            or InvoiceStatus.PartiallyPaid))
+                                                            or InvoiceStatus.Partial))
         {
             total += Balance(inv);
             // The status changes while the total is being summed, so the sequence is changed in
             // place and callers must save these invoices along with the new month's.
-            inv.Status = InvoiceStatus.Arrears;
+            inv.Status = InvoiceStatus.CarriedForward;
         }
         return total;
     }

@@ -143,7 +143,7 @@ public static class EskoolyImport
                 ClassId = cls.Id,
                 AdmissionDate = Dates.TryParse(s.Admission) is { } adm1 ? adm1 : today,
                 Status = s.Status is not null && s.Status.Contains("inactive", StringComparison.OrdinalIgnoreCase)
-                    ? StudentStatus.LeftSchool : StudentStatus.Active,
+                    ? StudentStatus.Left : StudentStatus.Active,
                 FeeDiscount = Discount(s.Discount, cls.MonthlyFee),
                 DateOfBirth = Dates.TryParse(s.Dob),
                 Gender = ParseGender(s.Gender),
@@ -174,7 +174,7 @@ public static class EskoolyImport
                         // history row to it.
                         ToClass = cls, ToClassId = cls.Id,
                         Date = Dates.TryParse(s.Admission) ?? today,
-                        Reason = ClassChangeReason.Initial,
+                        Reason = ClassChangeReason.Admission,
                     },
                 ],
             };
@@ -235,7 +235,7 @@ public static class EskoolyImport
         return r switch
         {
             _ when r.Contains("principal") => Designation.Principal,
-            _ when r.Contains("management") => Designation.Management,
+            _ when r.Contains("management") => Designation.ManagementStaff,
             _ when r.Contains("account") => Designation.Accountant,
             _ when r.Contains("librar") => Designation.Librarian,
             _ when r.Contains("teacher") => Designation.Teacher,

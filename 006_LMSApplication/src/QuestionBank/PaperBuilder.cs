@@ -51,7 +51,7 @@ public static class PaperBuilder
         QuestionType.MultipleChoice => 1,
         QuestionType.TrueFalse => 2,
         QuestionType.FillInTheBlank => 3,
-        QuestionType.Short => 4,
+        QuestionType.ShortAnswer => 4,
         _ => 5,
     };
 
@@ -61,7 +61,7 @@ public static class PaperBuilder
         QuestionType.MultipleChoice => "Multiple choice questions",
         QuestionType.TrueFalse => "True or false",
         QuestionType.FillInTheBlank => "Fill in the blanks",
-        QuestionType.Short => "Short questions",
+        QuestionType.ShortAnswer => "Short questions",
         _ => "Long questions",
     };
 

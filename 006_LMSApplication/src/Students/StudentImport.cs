@@ -136,7 +136,7 @@ public static class StudentImport
                             // admission into the imported class on the admission date.
                             ToClassId = schoolClass.Id,
                             Date = admission,
-                            Reason = ClassChangeReason.NewAdmission,
+                            Reason = ClassChangeReason.Admission,
                         },
                     ],
                 };

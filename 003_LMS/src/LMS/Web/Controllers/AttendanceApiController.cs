@@ -74,7 +74,7 @@ public sealed class AttendanceApiController : ControllerBase
             // A missing or unparseable time falls back to the server's local clock, not UTC, so
             // the punch is stamped at arrival.
             var r = await _punches.ApplyAsync(punch.Id, punch.Time ?? DateTime.Now, direction,
-                PunchSource.Biometric, device.Id, ct);
+                PunchSource.Device, device.Id, ct);
 
             results.Add(new
             {

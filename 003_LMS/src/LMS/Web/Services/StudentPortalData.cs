@@ -113,7 +113,7 @@ public sealed class StudentPortalData
         summary.Exams = exams.Take(3).ToList();
         // Waived invoices are left out. The six latest months are kept, newest first.
         summary.Invoices = await _db.FeeInvoices.AsNoTracking()
-            .Where(i => i.StudentId == me.Id && i.Status != InvoiceStatus.Waived)
+            .Where(i => i.StudentId == me.Id && i.Status != InvoiceStatus.Cancelled)
             .OrderByDescending(i => i.Month).Take(6).ToListAsync(ct);
         // Siblings are other students with the same family id. A child with no family id has 0 and
         // no query is run.
@@ -297,9 +297,9 @@ public sealed class StudentPortalData
         if (l is null) return null;
         // The audience rule must stay identical to the one in LiveClassesAsync. Otherwise a class
         // listed for the child could fail to open, or one not listed could open by id.
-        var addressed = l.Audience == LiveClassAudience.All
-            || l.Audience == LiveClassAudience.Class && l.ClassId == me.ClassId
-            || l.Audience == LiveClassAudience.Student && l.StudentId == me.Id;
+        var addressed = l.Audience == LiveClassAudience.AllStudents
+            || l.Audience == LiveClassAudience.SpecificClass && l.ClassId == me.ClassId
+            || l.Audience == LiveClassAudience.SpecificStudent && l.StudentId == me.Id;
         return addressed ? l : null;
     }
 
@@ -316,9 +316,9 @@ public sealed class StudentPortalData
             .Include(l => l.Employee)
             .OrderBy(l => l.StartsOn).ToListAsync(ct);
         var mine = all.Where(l =>
-            l.Audience == LiveClassAudience.All
-            || l.Audience == LiveClassAudience.Class && l.ClassId == me.ClassId
-            || l.Audience == LiveClassAudience.Student && l.StudentId == me.Id).ToList();
+            l.Audience == LiveClassAudience.AllStudents
+            || l.Audience == LiveClassAudience.SpecificClass && l.ClassId == me.ClassId
+            || l.Audience == LiveClassAudience.SpecificStudent && l.StudentId == me.Id).ToList();
 
         // Local clock time is used throughout, matching how StartsOn is compared. A class is live
         // from its start through start plus DurationMinutes inclusive. At that last minute it

@@ -191,7 +191,7 @@ public sealed class AssistantService
             action.Kind == "fee_reminders" ? "FeeReminder" : "AiAssistant", ct);
         // Partial success counts as Sent; Failed is used only when nothing went out, e.g. 3 sent
         // and 2 failed gives Sent.
-        msg.ActionStatus = failed == 0 ? AiActionStatus.Sent : sent == 0 ? AiActionStatus.Failed : AiActionStatus.Sent;
+        msg.ActionStatus = failed == 0 ? AiActionStatus.Done : sent == 0 ? AiActionStatus.Failed : AiActionStatus.Done;
         msg.ActionResult = $"{sent} SMS sent via {this.broadcaster.ProviderName}" + (failed > 0 ? $", {failed} failed (see the SMS log)." : ".");
         await this.db.SaveChangesAsync(ct);
         return ToDto(msg);

@@ -22,7 +22,7 @@ public sealed partial class AssistantTools
     {
         // Outstanding invoices only, with every predicate pushed into one SQL WHERE.
         var items = db.FeeInvoices.AsNoTracking()
-            .Where(i => i.Status == InvoiceStatus.Issued || i.Status == InvoiceStatus.PartiallyPaid);
+            .Where(i => i.Status == InvoiceStatus.Unpaid || i.Status == InvoiceStatus.Partial);
 
         // A null classId leaves every class in scope.
         if (classId is int c) items = items.Where(i => i.Student.ClassId == c);

@@ -36,14 +36,14 @@ public sealed partial class AssistantTools(SchoolContext db, Func<string, bool> 
             // Grouping on a constant yields one row holding both sums; with no invoices this month
             // the query returns null, hence the zero fallbacks below.
             var totals = await db.FeeInvoices.AsNoTracking()
-                .Where(i => i.Month == month && i.Status != Domain.Enums.InvoiceStatus.Waived)
+                .Where(i => i.Month == month && i.Status != Domain.Enums.InvoiceStatus.Cancelled)
                 .GroupBy(_ => 1)
                 .Select(g => new { Billed = g.Sum(i => i.Total), Paid = g.Sum(i => i.Paid) })
                 .FirstOrDefaultAsync(ct);
             // Outstanding is not limited to this month: it sums every unpaid or partly paid
             // invoice, e.g. 500 billed with 200 paid adds 300.
             var outstanding = await db.FeeInvoices.AsNoTracking()
-                .Where(i => i.Status == Domain.Enums.InvoiceStatus.Unpaid || i.Status == Domain.Enums.InvoiceStatus.PartiallyPaid)
+                .Where(i => i.Status == Domain.Enums.InvoiceStatus.Unpaid || i.Status == Domain.Enums.InvoiceStatus.Partial)
                 .SumAsync(i => i.Total - i.Paid, ct);
             fees = new
             {
@@ -56,7 +56,7 @@ public sealed partial class AssistantTools(SchoolContext db, Func<string, bool> 
 
         // A status with no students has no group row, so its count falls back to zero.
         var active = studentsByStatus.FirstOrDefault(s => s.Status == Domain.Enums.StudentStatus.Active)?.Count ?? 0;
-        var enrolled = studentsByStatus.FirstOrDefault(s => s.Status == Domain.Enums.StudentStatus.Enrolled)?.Count ?? 0;
+        var enrolled = studentsByStatus.FirstOrDefault(s => s.Status == Domain.Enums.StudentStatus.Active)?.Count ?? 0;
         var graduated = studentsByStatus.FirstOrDefault(s => s.Status == Domain.Enums.StudentStatus.Graduated)?.Count ?? 0;
         // Counts admissions on or after the first of the current month, including those dated
         // after today.

@@ -63,7 +63,7 @@ public sealed partial class AssistantTools
                     @class = g.Key,
                     Present = g.Where(x => x.Status == AttendanceStatus.Present).Sum(x => x.Count),
                     Late = g.Where(x => x.Status == AttendanceStatus.Late).Sum(x => x.Count),
-                    Excused = g.Where(x => x.Status == AttendanceStatus.Excused).Sum(x => x.Count),
+                    Excused = g.Where(x => x.Status == AttendanceStatus.Leave).Sum(x => x.Count),
                     Absent = g.Where(x => x.Status == AttendanceStatus.Absent).Sum(x => x.Count),
                 }),
         };

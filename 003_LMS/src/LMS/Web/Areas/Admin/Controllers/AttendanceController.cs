@@ -124,7 +124,7 @@ public class AttendanceController : Controller
             if (cid is null || !await _teacherScope.AllowsClass(cid, ct))
                 return Json(new { found = false, message = "Not one of your students." });
         }
-        var r = await _punches.ApplyAsync(code, DateTime.Now, dir, PunchSource.Camera, ct: ct);
+        var r = await _punches.ApplyAsync(code, DateTime.Now, dir, PunchSource.Kiosk, ct: ct);
         return Json(new { found = r.Found, kind = r.Kind.ToString(), name = r.Name, sub = r.Sub, photo = r.PhotoPath,
             status = r.Status.ToString(), direction = r.Direction.ToString(),
             timeIn = r.TimeIn?.ToString("HH:mm"), timeOut = r.TimeOut?.ToString("HH:mm"), message = r.Message });

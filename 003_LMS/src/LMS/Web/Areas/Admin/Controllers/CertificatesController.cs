@@ -65,7 +65,7 @@ public class CertificatesController : Controller
             if (student is null)
                 ModelState.AddModelError("Input.StudentRegNo", "Enter an existing registration no.");
         }
-        else if (template?.RecipientType == RecipientType.Employee)
+        else if (template?.RecipientType == RecipientType.Staff)
         {
             var no = NumberSequence.Normalize(input.EmployeeNo ?? "");
             employee = no.Length == 0 ? null : await _db.Employees.AsNoTracking()

@@ -30,9 +30,9 @@ public class ClassesController(IAppDbContext db, TeacherScope teacherScope) : Co
             {
                 Id = c.Id, Name = c.Name, MonthlyFee = c.MonthlyFee,
                 TeacherName = c.ClassTeacher != null ? c.ClassTeacher.Name : null,
-                Students = c.Students.Count(s => s.Status == StudentStatus.Enrolled),
-                Boys = c.Students.Count(s => s.Status == StudentStatus.Enrolled && s.Gender == Gender.Male),
-                Girls = c.Students.Count(s => s.Status == StudentStatus.Enrolled && s.Gender == Gender.Female),
+                Students = c.Students.Count(s => s.Status == StudentStatus.Active),
+                Boys = c.Students.Count(s => s.Status == StudentStatus.Active && s.Gender == Gender.Male),
+                Girls = c.Students.Count(s => s.Status == StudentStatus.Active && s.Gender == Gender.Female),
                 Subjects = c.Subjects.Count,
             })
             .ToListAsync(ct);

@@ -170,10 +170,10 @@ public class DashboardController : Controller
         // show to every teacher. Class sessions show only for a class the scope allows. At most
         // the five earliest are kept.
         model.LiveClasses = live
-            .Where(l => l.Audience == LiveClassAudience.All
-                        || (l.Audience == LiveClassAudience.Employee && l.EmployeeId == employeeId)
-                        || l.Audience == LiveClassAudience.Staff
-                        || (l.Audience == LiveClassAudience.Class && l.ClassId.HasValue
+            .Where(l => l.Audience == LiveClassAudience.AllStudents
+                        || (l.Audience == LiveClassAudience.SpecificTeacher && l.EmployeeId == employeeId)
+                        || l.Audience == LiveClassAudience.AllTeachers
+                        || (l.Audience == LiveClassAudience.SpecificClass && l.ClassId.HasValue
                             && scope.AllowsClass(l.ClassId.Value)))
             .Take(5).ToList();
 

@@ -383,7 +383,7 @@ public class EmployeesController(IAppDbContext db, ICurrentUser currentUser, IFi
          // With no user name given, the employee number becomes the user name.
          string userName = string.IsNullOrWhiteSpace(input.UserName) ? e.EmployeeNo : input.UserName.Trim();
          LoginService.Result created = await this.logins.CreateAsync(userName, input.Password!,
-            e.Name, e.Email, this.SchoolId, UserType.Staff, input.Role);
+            e.Name, e.Email, this.SchoolId, UserType.Employee, input.Role);
          if (!created.Succeeded)
          {
             TempData["Error"] = string.Join(" ", created.Errors);

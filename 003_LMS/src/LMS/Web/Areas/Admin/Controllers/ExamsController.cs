@@ -256,7 +256,7 @@ public class ExamsController(IAppDbContext db, TeacherScope teacherScope) : Cont
                 var marks = await db.ExamMarks.AsNoTracking()
                     .Where(m => m.ExamId == eid && m.ClassId == cid).ToListAsync(ct);
                 model.Rows = await db.Students.AsNoTracking()
-                    .Where(s => s.ClassId == cid && s.Status == Domain.Enums.StudentStatus.Enrolled)
+                    .Where(s => s.ClassId == cid && s.Status == Domain.Enums.StudentStatus.Active)
                     .OrderBy(s => s.Name)
                     .Select(s => new MarksRow { StudentId = s.Id, Name = s.Name, RegistrationNo = s.RegistrationNo })
                     .ToListAsync(ct);
@@ -286,7 +286,7 @@ public class ExamsController(IAppDbContext db, TeacherScope teacherScope) : Cont
             .Where(s => scope.AllowsSubject(classId, s.SubjectId))
             .ToDictionary(s => s.SubjectId, s => s.TotalMarks);
         var students = await db.Students.Where(s => s.ClassId == classId
-                && s.Status == Domain.Enums.StudentStatus.Enrolled)
+                && s.Status == Domain.Enums.StudentStatus.Active)
             .Select(s => s.Id).ToListAsync(ct);
         // Only marks for subjects this user may score are loaded. Marks in other subjects cannot
         // be matched here, so they are never touched.
@@ -387,7 +387,7 @@ public class ExamsController(IAppDbContext db, TeacherScope teacherScope) : Cont
         }
         else if (classId is { } cid)
         {
-            query = query.Where(s => s.ClassId == cid && s.Status == Domain.Enums.StudentStatus.Enrolled);
+            query = query.Where(s => s.ClassId == cid && s.Status == Domain.Enums.StudentStatus.Active);
         }
         else
             return RedirectToAction(nameof(Results));

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using LMS.Application.Abstractions;
-using LMS.Domain.Constants;
 using LMS.Domain.Entities;
 using LMS.Domain.Enums;
 using LMS.Web.Areas.Admin.Models;
@@ -206,7 +205,7 @@ public class FeesController(IAppDbContext db, ICurrentUser currentUser) : Contro
                 Month = month, IssueDate = Today, DueDate = model.DueDate, BankId = model.BankId,
                 Tuition = b.Tuition, Discount = b.Discount, Particulars = b.ParticularsTotal,
                 Arrears = b.Arrears, LateFine = model.LateFine, Total = b.Total,
-                Status = InvoiceStatus.Issued,
+                Status = InvoiceStatus.Unpaid,
                 Lines = [.. applicable.Select((l, i) => new FeeInvoiceLine
                 { Description = l.Description, Amount = l.Amount, SortOrder = i + 1 })],
             };
@@ -349,7 +348,7 @@ public class FeesController(IAppDbContext db, ICurrentUser currentUser) : Contro
 
         var open = db.FeeInvoices.AsNoTracking()
             .Include(i => i.Student).ThenInclude(s => s.Class).Include(i => i.Lines)
-            .Where(i => i.Status == InvoiceStatus.Issued || i.Status == InvoiceStatus.Partial);
+            .Where(i => i.Status == InvoiceStatus.Unpaid || i.Status == InvoiceStatus.Partial);
 
         if (familyId is { } fid)
         {
@@ -385,7 +384,7 @@ public class FeesController(IAppDbContext db, ICurrentUser currentUser) : Contro
         var back = Url.Action(nameof(Collect)) + (input.ReturnQuery is { } rq && rq.StartsWith('?') && !rq.Contains("//")
             ? rq : "?q=" + inv.Student.RegistrationNo);
 
-        if (inv.Status is not (InvoiceStatus.Issued or InvoiceStatus.Partial))
+        if (inv.Status is not (InvoiceStatus.Unpaid or InvoiceStatus.Partial))
         { TempData["Error"] = $"Invoice {inv.InvoiceNo} is {inv.Status}."; return Redirect(back); }
         if (!ModelState.IsValid || input.Amount <= 0) { TempData["Error"] = "Enter a valid amount."; return Redirect(back); }
         // An undefined payment method value falls back to Cash.
@@ -412,9 +411,9 @@ public class FeesController(IAppDbContext db, ICurrentUser currentUser) : Contro
             .Select(p => p.ReceiptNo).ToListAsync(ct);
         var receiptNo = LMS.Application.Common.NumberSequence.Next("RCP-", usedNos, 6);
 
-        var entry = await LMS.Application.Accounts.Ledger.PostAsync(db, LedgerSource.Fees, "Student Fees", input.Date,
+        var entry = await LMS.Application.Accounts.Ledger.PostAsync(db, LedgerSource.Fee, "Student Fees", input.Date,
             $"Fee {inv.Month:MMM yyyy} – {inv.Student.Name} ({inv.Student.RegistrationNo})",
-            debit: input.Amount, credit: 0, reference: receiptNo, ct: ct);
+            income: input.Amount, expense: 0, reference: receiptNo, ct: ct);
         // This save must come first so the ledger entry has its Id before the payment references
         // it. The invoice changes are stored in the same save.
         await db.SaveChangesAsync(ct);
@@ -470,7 +469,7 @@ public class FeesController(IAppDbContext db, ICurrentUser currentUser) : Contro
     {
         ViewData["Title"] = "Fees Defaulters";
         var query = db.FeeInvoices.AsNoTracking()
-            .Where(i => i.Status == InvoiceStatus.Issued || i.Status == InvoiceStatus.Partial);
+            .Where(i => i.Status == InvoiceStatus.Unpaid || i.Status == InvoiceStatus.Partial);
         if (classId is { } c) query = query.Where(i => i.Student.ClassId == c);
 
         // Only Issued or Partial invoices count. The balance is the sum of Total minus Paid over

@@ -59,11 +59,11 @@ public class LiveClassesController : Controller
         int? studentId = null, employeeId = null;
         switch (input.Audience)
         {
-            case LiveClassAudience.Class:
+            case LiveClassAudience.SpecificClass:
                 if (input.ClassId is null || !await _db.Classes.AnyAsync(c => c.Id == input.ClassId, ct))
                     ModelState.AddModelError("Input.ClassId", "Choose a class.");
                 break;
-            case LiveClassAudience.OneStudent:
+            case LiveClassAudience.SpecificStudent:
                 // The typed number is normalised before the lookup so it matches the stored form.
                 // An empty result skips the query and fails validation.
                 var reg = NumberSequence.Normalize(input.StudentRegNo ?? "");
@@ -72,7 +72,7 @@ public class LiveClassesController : Controller
                 if (studentId is null)
                     ModelState.AddModelError("Input.StudentRegNo", "Enter an existing registration no.");
                 break;
-            case LiveClassAudience.OneEmployee:
+            case LiveClassAudience.SpecificTeacher:
                 var no = NumberSequence.Normalize(input.EmployeeNo ?? "");
                 var st = no.Length == 0 ? null : await _db.Employees.FirstOrDefaultAsync(e => e.EmployeeNo == no, ct);
                 employeeId = st?.Id;
@@ -89,8 +89,8 @@ public class LiveClassesController : Controller
             // falls to false, so a teacher can never schedule for staff or a single employee.
             bool ok = input.Audience switch
             {
-                LiveClassAudience.Class => input.ClassId is { } cid && scope.AllowsClass(cid),
-                LiveClassAudience.OneStudent => studentId is { } sid && await _db.Students
+                LiveClassAudience.SpecificClass => input.ClassId is { } cid && scope.AllowsClass(cid),
+                LiveClassAudience.SpecificStudent => studentId is { } sid && await _db.Students
                     .AnyAsync(s => s.Id == sid && scope.ClassIds.Contains(s.ClassId), ct),
                 _ => false,
             };
@@ -117,9 +117,9 @@ public class LiveClassesController : Controller
             UseBuiltInRoom = input.UseBuiltInRoom,
             JoinUrl = input.UseBuiltInRoom ? "" : input.JoinUrl!.Trim(),
             RoomName = input.UseBuiltInRoom ? LiveRooms.NewRoomName(_currentUser.SchoolId) : null,
-            ClassId = input.Audience == LiveClassAudience.Class ? input.ClassId : null,
+            ClassId = input.Audience == LiveClassAudience.SpecificClass ? input.ClassId : null,
             StudentId = studentId,
-            EmployeeId = input.Audience == LiveClassAudience.OneEmployee
+            EmployeeId = input.Audience == LiveClassAudience.SpecificTeacher
                 ? employeeId
                 : scope.IsRestricted ? await _teacherScope.EmployeeIdAsync(ct) : null,
             StartsOn = input.Date.ToDateTime(input.Time),
@@ -223,10 +223,10 @@ public class LiveClassesController : Controller
         var me = await _teacherScope.EmployeeIdAsync(ct);
         return l.Audience switch
         {
-            LiveClassAudience.AllStaff or LiveClassAudience.StaffOnly => true,
-            LiveClassAudience.OneEmployee => l.EmployeeId == me,
-            LiveClassAudience.Class => l.ClassId is { } cid && scope.AllowsClass(cid),
-            LiveClassAudience.OneStudent => l.EmployeeId == me || (l.StudentId is { } sid
+            LiveClassAudience.AllTeachers => true,
+            LiveClassAudience.SpecificTeacher => l.EmployeeId == me,
+            LiveClassAudience.SpecificClass => l.ClassId is { } cid && scope.AllowsClass(cid),
+            LiveClassAudience.SpecificStudent => l.EmployeeId == me || (l.StudentId is { } sid
                                               && await _db.Students.AnyAsync(s => s.Id == sid && scope.ClassIds.Contains(s.ClassId), ct)),
             _ => false,
         };

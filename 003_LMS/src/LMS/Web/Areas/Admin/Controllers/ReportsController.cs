@@ -232,7 +232,7 @@ namespace LMS.Web.Areas.Admin.Controllers;
                 var here = invoices.Where(i => i.Student.ClassId == c.Id).ToList();
                 var billed = here.Sum(i => i.Total);
                 var paid = here.Sum(i => i.Paid);
-                var defaulters = here.Count(i => i.Status is InvoiceStatus.Unpaid or InvoiceStatus.PartiallyPaid);
+                var defaulters = here.Count(i => i.Status is InvoiceStatus.Unpaid or InvoiceStatus.Partial);
                 return new List<string?>
                 {
                     c.Name, here.Count.ToString(), billed.ToString("N0"), paid.ToString("N0"), (billed - paid).ToString("N0"),
@@ -255,7 +255,7 @@ namespace LMS.Web.Areas.Admin.Controllers;
                 Rows = rows,
                 Totals = ["Total", invoices.Count.ToString(), billedSum.ToString("N0"), paidSum.ToString("N0"),
                     (billedSum - paidSum).ToString("N0"), billedSum == 0 ? "" : (paidSum * 100 / billedSum).ToString("0") + "%",
-                    invoices.Count(i => i.Status is InvoiceStatus.Unpaid or InvoiceStatus.PartiallyPaid).ToString()],
+                    invoices.Count(i => i.Status is InvoiceStatus.Unpaid or InvoiceStatus.Partial).ToString()],
             };
             return Render(table, format, new ReportPageViewModel
             {

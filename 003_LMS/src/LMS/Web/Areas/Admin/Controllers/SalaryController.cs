@@ -130,7 +130,7 @@ public class SalaryController : Controller
             .Where(s => s.SchoolId == SchoolId).Select(s => s.SlipNo).ToListAsync(ct);
         var slipNo = NumberSequence.Next("SAL-", existing, 6);
 
-        var entry = await Ledger.PostAsync(_db, LedgerSource.StaffSalaries, "Staff Salaries", model.Date,
+        var entry = await Ledger.PostAsync(_db, LedgerSource.Salary, "Staff Salaries", model.Date,
             $"Salary {month:MMM yyyy} – {emp.Name} ({emp.EmployeeNo})",
             0m, net, slipNo, ct);
 

@@ -3,7 +3,6 @@ namespace LMS.Web.Areas.Admin.Controllers;
 using System.Text.Json;
 using LMS.Application.Abstractions;
 using LMS.Application.Communication;
-using LMS.Domain.Constants;
 using LMS.Domain.Entities;
 using LMS.Infrastructure.Services;
 using LMS.Web.Areas.Admin.Models;

@@ -251,7 +251,7 @@ public class StudentsController(
                     FromClassId = student.ClassId,
                     ToClassId = model.ClassId!.Value,
                     Date = DateOnly.FromDateTime(DateTime.Today),
-                    Reason = ClassChangeReason.ClassChanged,
+                    Reason = ClassChangeReason.Transfer,
                 });
         }
         else

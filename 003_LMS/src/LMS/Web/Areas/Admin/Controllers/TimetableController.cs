@@ -172,7 +172,7 @@ public class TimetableController : Controller
             model.Subjects = subjects.Select(s => (s.Id, s.Name)).ToList();
             // Only permanent employees are offered as teachers here, though saving accepts any
             // employee id.
-            var teachers = await db.Employees.AsNoTracking().Where(e => e.Status == EmployeeStatus.Permanent).OrderBy(e => e.Name)
+            var teachers = await db.Employees.AsNoTracking().Where(e => e.Status == EmployeeStatus.Active).OrderBy(e => e.Name)
                 .Select(e => new { e.Id, e.Name })
                 .ToListAsync(ct);
             model.Teachers = teachers.Select(e => (e.Id, e.Name)).ToList();
@@ -278,7 +278,7 @@ public class TimetableController : Controller
             TeacherId = teacherId,
             Days = TimetableRules.SchoolDays,
             Periods = await db.Periods.AsNoTracking().OrderBy(p => p.SortOrder).ToListAsync(ct),
-            Teachers = await db.Employees.AsNoTracking().Where(e => e.Status == EmployeeStatus.Permanent).OrderBy(e => e.Name)
+            Teachers = await db.Employees.AsNoTracking().Where(e => e.Status == EmployeeStatus.Active).OrderBy(e => e.Name)
                 .Select(e => new SelectListItem(e.Name, e.Id.ToString()))
                 .ToListAsync(ct),
         };

@@ -66,7 +66,7 @@ public sealed class QuestionEditViewModel
     [Display(Name = "Chapter")]
     public int? ChapterId { get; set; }
 
-    public Domain.Enums.QuestionType Type { get; set; } = Domain.Enums.QuestionType.Written;
+    public Domain.Enums.QuestionType Type { get; set; } = Domain.Enums.QuestionType.ShortAnswer;
     public Domain.Enums.Difficulty Difficulty { get; set; } = Domain.Enums.Difficulty.Medium;
 
     [Required, StringLength(4000)]

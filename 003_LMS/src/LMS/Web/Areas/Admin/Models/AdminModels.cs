@@ -18,7 +18,7 @@ public sealed class ThemeViewModel
 
     /// <summary>The school-wide sidebar look.</summary>
     [Display(Name = "Sidebar")]
-    public NavbarTheme NavbarTheme { get; set; } = NavbarTheme.Gradient;
+    public NavbarTheme NavbarTheme { get; set; } = NavbarTheme.Dark;
 
     /// <summary>
     /// The pattern accepts exactly a hash and six hex digits, such as "#1d4ed8"; the three-digit
@@ -347,7 +347,7 @@ public sealed class ObservationInput
     public string StudentRegNo { get; set; } = string.Empty;
     [Required, DataType(DataType.Date)]
     public DateOnly Date { get; set; } = DateOnly.FromDateTime(DateTime.Today);
-    public ObservationKind Kind { get; set; } = ObservationKind.Conduct;
+    public ObservationKind Kind { get; set; } = ObservationKind.Neutral;
     [Required, StringLength(2000)]
     public string Note { get; set; } = string.Empty;
 

@@ -42,7 +42,7 @@ public sealed class EmployeeEditViewModel
 
     [Required]
     [Display(Name = "Designation")]
-    public Designation Designation { get; set; } = Designation.Admin;
+    public Designation Designation { get; set; } = Designation.Teacher;
 
     [Required]
     [Display(Name = "Joining date"), DataType(DataType.Date)]

@@ -20,7 +20,7 @@ public sealed class LiveClassInput
     public bool UseBuiltInRoom { get; set; } = true;
 
     [Display(Name = "Who can join")]
-    public LiveClassAudience Audience { get; set; } = LiveClassAudience.SchoolWide;
+    public LiveClassAudience Audience { get; set; } = LiveClassAudience.AllStudents;
 
     [Display(Name = "Class")]
     public int? ClassId { get; set; }

@@ -68,7 +68,7 @@ public class PortalController(IAppDbContext db, ICurrentUser currentUser, Studen
         // Only Due and Overdue invoices count toward the balances on the cards. Paid and cancelled
         // invoices are left out.
         var open = await db.FeeInvoices.AsNoTracking()
-            .Where(i => ids.Contains(i.StudentId) && (i.Status == InvoiceStatus.Due || i.Status == InvoiceStatus.Overdue))
+            .Where(i => ids.Contains(i.StudentId) && (i.Status == InvoiceStatus.Unpaid || i.Status == InvoiceStatus.Partial))
             .ToListAsync(ct);
 
         // This counts from the first of the current month, for example 1 March when today is 17
@@ -146,7 +146,7 @@ public class PortalController(IAppDbContext db, ICurrentUser currentUser, Studen
         {
             Invoices = invoices,
             Payments = payments,
-            Balance = invoices.Where(i => i.Status is InvoiceStatus.Due or InvoiceStatus.Overdue).Sum(FeeCalculator.Balance)
+            Balance = invoices.Where(i => i.Status is InvoiceStatus.Unpaid or InvoiceStatus.Partial).Sum(FeeCalculator.Balance)
         });
     }
 

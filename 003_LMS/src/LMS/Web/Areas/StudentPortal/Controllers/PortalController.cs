@@ -66,9 +66,9 @@ public class PortalController(IAppDbContext db, ICurrentUser currentUser, Studen
             UpcomingLive = (await _db.LiveClasses.AsNoTracking()
                 .Where(l => l.StartsOn.AddMinutes(l.DurationMinutes) >= now)
                 .OrderBy(l => l.StartsOn).ToListAsync(ct))
-                .Where(l => l.Audience == LiveClassAudience.School
-                            || (l.Audience == LiveClassAudience.Class && l.ClassId == me.ClassId)
-                            || (l.Audience == LiveClassAudience.Student && l.StudentId == me.Id))
+                .Where(l => l.Audience == LiveClassAudience.AllStudents
+                            || (l.Audience == LiveClassAudience.SpecificClass && l.ClassId == me.ClassId)
+                            || (l.Audience == LiveClassAudience.SpecificStudent && l.StudentId == me.Id))
                 .Take(5).ToList(),
             TodayLessons = await _db.Timetable.AsNoTracking()
                 .Include(t => t.Period).Include(t => t.Subject).Include(t => t.Teacher)

@@ -17,7 +17,7 @@ namespace LMS.Web.Areas.Super.Controllers;
 /// first login in one go (via <see cref="LoginService"/>), since a new institute with no admin
 /// would be unusable.</summary>
 [Area("Super")]
-[UserType(UserType.Super)]
+[UserType(UserType.SuperAdmin)]
 public sealed class InstitutesController : Controller
 {
     private readonly AppDbContext db;
@@ -189,7 +189,7 @@ public sealed class InstitutesController : Controller
             return RedirectToAction(nameof(Details), new { id });
         }
         // Only the "Admin" role maps to an admin user type; every other staff role becomes Staff.
-        var type = input.Role == "Admin" ? UserType.Admin : UserType.Staff;
+        var type = input.Role == "Admin" ? UserType.Admin : UserType.Employee;
         var result = await logins.CreateAsync(input.UserName, input.Password, input.FullName.Trim(), input.Email, id, type, input.Role);
         TempData[result.Succeeded ? "Success" : "Error"] = result.Succeeded
             ? $"Login \"{input.UserName.Trim()}\" ({input.Role}) created."
