@@ -18,8 +18,6 @@ namespace AspNetCoreGeneratedDocument
     using LMS.Domain;
     using LMS.Domain.Entities;
     using LMS.Web;
-    using LMS.Web.Areas.Admin.ViewModels;
-    using LMS.Web.Infrastructure;
     using LMS.Web.Services;
     #line hidden
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemMetadataAttribute("Identifier", "/Areas/Admin/Views/Attendance/Scan.cshtml")]

@@ -87,7 +87,7 @@ public static class ClassResults
             computed.Select(c => (c.StudentId, c.Result.Percent)));
         var percents = computed.Select(c => c.Result.Percent).ToList();
         return new ClassComparison(
-            positions.GetValueOrDefault(studentId), computed.Count,
+            positions.TryGetValue(studentId, out var p) ? p : null, computed.Count,
             percents.Count == 0 ? 0m : Math.Round(percents.Average(), 1),
             percents.Count == 0 ? 0m : percents.Max(),
             percents.Count == 0 ? 0m : percents.Min());

@@ -93,7 +93,7 @@ public static class FeeCalculator
         // Only the non-fine part is added to Paid, so the fine never shows up as money paid toward
         // the invoice total.
         i.Paid += reducesInvoice;
-        // Any balance left, however small, leaves the invoice PartiallyPaid; an exact or
+        // Any balance left, however small, leaves the invoice Partial; an exact or
         // near-exact payment marks it Paid.
         i.Status = Balance(i) <= 0m ? InvoiceStatus.Paid : InvoiceStatus.Partial;
         return i.Status;
@@ -102,12 +102,12 @@ public static class FeeCalculator
     /// <summary>
     /// What is carried to next month — the unpaid balance of every invoice that is
     /// still open when the new month's invoices are raised — which also marks those
-    /// invoices Arrears so they stop appearing as current.
+    /// invoices CarriedForward so they stop appearing as current.
     /// </summary>
     public static decimal CarryForward(IEnumerable<FeeInvoice> earlierOpenInvoices)
     {
         var total = 0m;
-        // Paid invoices and ones already marked Arrears are skipped, so running this twice never
+        // Paid invoices and ones already marked CarriedForward are skipped, so running this twice never
         // carries the same balance forward again.
         foreach (var inv in earlierOpenInvoices.Where(i => i.Status is InvoiceStatus.Unpaid
                                                             or InvoiceStatus.Partial))

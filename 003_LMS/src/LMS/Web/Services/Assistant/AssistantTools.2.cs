@@ -1,6 +1,5 @@
 using LMS.Domain.Common;
 using LMS.Domain.Entities;
-using LMS.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
 
 namespace LMS.Web.Services.Assistant;

@@ -1,5 +1,4 @@
 using LMS.Domain.Enums;
-using LMS.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
 
 namespace LMS.Web.Services.Assistant;

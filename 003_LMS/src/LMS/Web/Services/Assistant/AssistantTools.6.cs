@@ -1,6 +1,5 @@
 using System.Text.Json;
 using LMS.Application.Fees;
-using LMS.Infrastructure.Data;
 using Microsoft.EntityFrameworkCore;
 using OpenAI.Chat;
 

@@ -4,7 +4,6 @@ using LMS.Domain.Enums;
 using LMS.Web.Areas.Admin.Models;
 using LMS.Web.Authorization;
 using LMS.Web.Services;
-using LMS.Web.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.EntityFrameworkCore;

@@ -77,3 +77,25 @@ public sealed class StatementViewModel
     public List<StatementRow> Rows { get; set; } = [];
     public IEnumerable<SelectListItem> Heads { get; set; } = [];
 }
+
+/// <summary>The add/rename form of a ledger head.</summary>
+public sealed class HeadInput
+{
+    public int? Id { get; set; }
+    public string? Name { get; set; }
+    public AccountType Type { get; set; }
+}
+
+/// <summary>One ledger line of the statement, with the running balance after it.</summary>
+public sealed class StatementRow
+{
+    public int Id { get; set; }
+    public DateOnly Date { get; set; }
+    public string Head { get; set; } = string.Empty;
+    public string Description { get; set; } = string.Empty;
+    public decimal Income { get; set; }
+    public decimal Expense { get; set; }
+    public string? Reference { get; set; }
+    public LedgerSource Source { get; set; }
+    public decimal Balance { get; set; }
+}

@@ -51,3 +51,16 @@ public sealed class SalaryListViewModel
     /// </summary>
     public decimal Total => Rows.Sum(r => r.Net);
 }
+
+/// <summary>A student with open invoices, and what they owe.</summary>
+public sealed class DefaulterRow
+{
+    public int StudentId { get; set; }
+    public string Name { get; set; } = string.Empty;
+    public string RegistrationNo { get; set; } = string.Empty;
+    public string? ClassName { get; set; }
+    public string? Phone { get; set; }
+    public int OpenInvoices { get; set; }
+    public decimal Balance { get; set; }
+    public DateOnly OldestDue { get; set; }
+}

@@ -12,3 +12,15 @@ public sealed class EskoolyImportViewModel
     public ImportSummary? Summary { get; set; }
     public bool Done { get; set; }
 }
+
+/// <summary>What an import will add (or added), for the preview and the result page.</summary>
+public sealed class ImportSummary
+{
+    public List<string> NewClasses { get; set; } = new();
+    public int NewSubjects { get; set; }
+    public List<string> NewEmployees { get; set; } = new();
+    public int NewStudents { get; set; }
+    public List<string> StudentsByClass { get; set; } = new();
+    public List<string> Skipped { get; set; } = new();
+    public List<string> Warnings { get; set; } = new();
+}

@@ -156,3 +156,12 @@ public sealed class ResultCardViewModel
     public int ClassSize { get; set; }
     public LMS.Application.Attendance.AttendanceSummary? Attendance { get; set; }
 }
+
+/// <summary>A class's result sheet: each student's result and position, subjects as columns.</summary>
+public sealed class ResultSheetViewModel
+{
+    public string ExamTitle { get; set; } = string.Empty;
+    public string ClassName { get; set; } = string.Empty;
+    public List<string> Subjects { get; set; } = new();
+    public List<(Student Student, LMS.Application.Exams.StudentResult Result, int Position)> Rows { get; set; } = new();
+}

@@ -133,3 +133,18 @@ public sealed class PaymentInput
     /// </summary>
     public string? ReturnQuery { get; set; }
 }
+
+/// <summary>One row of the invoice list.</summary>
+public sealed class InvoiceListItem
+{
+    public int Id { get; set; }
+    public string InvoiceNo { get; set; } = string.Empty;
+    public string StudentName { get; set; } = string.Empty;
+    public string RegistrationNo { get; set; } = string.Empty;
+    public string? ClassName { get; set; }
+    public DateOnly Month { get; set; }
+    public DateOnly DueDate { get; set; }
+    public decimal Total { get; set; }
+    public decimal Paid { get; set; }
+    public InvoiceStatus Status { get; set; }
+}

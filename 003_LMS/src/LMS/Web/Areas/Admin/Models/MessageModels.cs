@@ -30,3 +30,11 @@ public sealed class MessagesViewModel
     public List<ContactItem> Contacts { get; set; } = [];
     public string? Q { get; set; }
 }
+
+/// <summary>A person found by the contact search.</summary>
+public sealed class ContactItem
+{
+    public string UserId { get; set; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
+    public string Sub { get; set; } = string.Empty;
+}
