@@ -170,5 +170,7 @@ public class GradingTests
         Assert.Equal(new ClassComparison(2, 4, 71.4m, 90m, 55.5m), c);
         var empty = ClassResults.Compare([], 3);
         Assert.Equal((0, 0m, 0m, 0m), (empty.ClassSize, empty.Average, empty.Max, empty.Min));
+        // A student with no result takes no position.
+        Assert.Null(empty.Position);
     }
 }
