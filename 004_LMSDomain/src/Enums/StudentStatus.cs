@@ -8,4 +8,5 @@ public enum StudentStatus
     Active = 1,
     Inactive,
     Left,
+    Graduated,
 }

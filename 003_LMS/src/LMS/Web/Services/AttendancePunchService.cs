@@ -21,7 +21,7 @@ public sealed class AttendancePunchService
     { _db = db; _config = config; }
 
     public async Task<PunchResult> ApplyAsync(string code, DateTime time,
-        PunchDirection? direction, PunchSource source, int? deviceId, CancellationToken ct)
+        PunchDirection? direction, PunchSource source, int? deviceId = null, CancellationToken ct = default)
     {
         // A null code is treated as empty and rejected before any lookup.
         code = (code ?? "").Trim();

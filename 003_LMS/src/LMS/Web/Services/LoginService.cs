@@ -127,7 +127,7 @@ public sealed class LoginService(UserManager<ApplicationUser> userManager)
         }
     }
 
-    public async Task<Dictionary<string, (string Name, bool Active, List<string> Roles)>> DescribeAsync(
+    public async Task<Dictionary<string, (string UserName, bool Active, List<string> Roles)>> DescribeAsync(
         IEnumerable<string> userIds)
     {
         // Duplicate ids collapse here; ids with no matching user are simply absent from the

@@ -76,7 +76,7 @@ public static class Navigation
 
     /// <summary>
     /// List order is sidebar order. Each group's Module string is used to build its View and Manage
-    /// permission names, so renaming a Module changes which permissions gate that group. The Role
+    /// permission names, so renaming a Module changes which permissions gate that group. The Area
     /// value is not read by For.
     /// </summary>
     public static readonly IReadOnlyList<NavGroup> Menu =
@@ -84,13 +84,13 @@ public static class Navigation
         new("Dashboard", "bi-speedometer2", "Dashboard",
         [
             new("Dashboard", "Dashboard", "Index")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("AI Assistant", "bi-stars", "AiAssistant",
         [
             new("Chat with Adam", "Assistant", "Index", OfficeOnly: true),
             new("Assistant Settings", "Assistant", "Settings", OfficeOnly: true, Manage: true)
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("General Settings", "bi-gear", "Settings",
         [
@@ -102,23 +102,23 @@ public static class Navigation
             new("Theme & Language", "Settings", "Theme"),
             new("Account Settings", "Settings", "Account"),
             new("Cloud Sync", "Settings", "CloudSync", Manage: true)
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Roles & Permissions", "bi-shield-check", "Roles",
         [
             new("Roles & Permissions", "Roles", "Index")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Classes", "bi-easel", "Classes",
         [
             new("All Classes", "Classes", "Index"),
             new("New Class", "Classes", "Create", Manage: true)
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Subjects", "bi-journal-bookmark", "Subjects",
         [
             new("Classes With Subjects", "Subjects", "Index")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Students", "bi-people", "Students",
         [
@@ -130,14 +130,14 @@ public static class Navigation
             new("Promote Students", "Students", "Promote", Manage: true),
             new("Student ID Cards", "Students", "IdCards"),
             new("Manage Logins", "Students", "Logins", Manage: true)
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Employees", "bi-person-badge", "Employees",
         [
             new("All Employees", "Employees", "Index"),
             new("Add New", "Employees", "Create", Manage: true),
             new("Manage Logins", "Employees", "Logins", Manage: true)
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Accounts", "bi-calculator", "Accounts",
         [
@@ -145,7 +145,7 @@ public static class Navigation
             new("Add Income", "Accounts", "Income"),
             new("Add Expense", "Accounts", "Expense"),
             new("Account Statement", "Accounts", "Statement")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Fees", "bi-cash-coin", "Fees",
         [
@@ -154,13 +154,13 @@ public static class Navigation
             new("Collect Fees", "Fees", "Collect"),
             new("Fees Paid Slip", "Fees", "Receipts"),
             new("Fees Defaulters", "Fees", "Defaulters")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Salary", "bi-wallet2", "Salary",
         [
             new("Pay Salary", "Salary", "Pay"),
             new("Salary Register", "Salary", "Index")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Attendance", "bi-calendar-check", "Attendance",
         [
@@ -171,19 +171,19 @@ public static class Navigation
             new("Class wise Report", "Attendance", "ClassReport"),
             new("Students Attendance Report", "Attendance", "StudentReport"),
             new("Employees Attendance Report", "Attendance", "EmployeeReport", OfficeOnly: true)
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Timetable", "bi-table", "Timetable",
         [
             new("Time Periods", "Timetable", "Periods", Manage: true),
             new("Create Timetable", "Timetable", "Index", Manage: true),
             new("Teacher Timetable", "Timetable", "Teacher")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Homework", "bi-pencil-square", "Homework",
         [
             new("Homework", "Homework", "Index")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Behaviour & Skills", "bi-emoji-smile", "Behaviour",
         [
@@ -192,7 +192,7 @@ public static class Navigation
             new("Observations", "Behaviour", "Observations"),
             new("Domain Rating Report", "Behaviour", "Report"),
             new("Behaviours & Skills List", "Behaviour", "Traits", OfficeOnly: true)
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Question Paper", "bi-file-earmark-text", "QuestionBank",
         [
@@ -200,7 +200,7 @@ public static class Navigation
             new("Question Bank", "QuestionBank", "Questions"),
             new("Create Question Paper", "QuestionBank", "CreatePaper"),
             new("All Papers", "QuestionBank", "Papers")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Exams", "bi-clipboard-data", "Exams",
         [
@@ -208,13 +208,13 @@ public static class Navigation
             new("Exam Setup", "Exams", "Setup"),
             new("Add / Update Exam Marks", "Exams", "Marks"),
             new("Result Card", "Exams", "Results")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Class Tests", "bi-ui-checks", "ClassTests",
         [
             new("Manage Test Marks", "ClassTests", "Marks"),
             new("Test Result", "ClassTests", "Results")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Messaging & SMS", "bi-chat-dots", "Messaging",
         [
@@ -223,18 +223,18 @@ public static class Navigation
             new("SMS Templates", "Sms", "Templates", OfficeOnly: true),
             new("SMS Gateway Setup", "Sms", "Gateway", OfficeOnly: true, Manage: true),
             new("SMS Log", "Sms", "Log")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Live Classes", "bi-camera-video", "LiveClasses",
         [
             new("Live Class", "LiveClasses", "Index")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Certificates", "bi-award", "Certificates",
         [
             new("Generate Certificate", "Certificates", "Index"),
             new("Certificate Templates", "Certificates", "Templates")
-        ], Role: "Admin"),
+        ], Area: "Admin"),
 
         new("Reports", "bi-bar-chart", "Reports",
         [
@@ -248,7 +248,7 @@ public static class Navigation
             new("Staff Monthly Attendance", "Reports", "StaffAttendance", OfficeOnly: true),
             new("Accounts Report", "Reports", "Accounts", OfficeOnly: true),
             new("Student Progress Report", "Reports", "Progress")
-        ], Role: "Admin")
+        ], Area: "Admin")
     ];
 
     /// <summary>
@@ -259,57 +259,57 @@ public static class Navigation
         new("My Dashboard", "bi-speedometer2", "Portal",
         [
             new("My Dashboard", "Portal", "Index")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("Admission Letter", "bi-file-earmark-text", "Portal",
         [
             new("Admission Letter", "Portal", "AdmissionLetter")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("My Attendance", "bi-calendar-check", "Portal",
         [
             new("My Attendance", "Portal", "Attendance")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("My Fees", "bi-cash-coin", "Portal",
         [
             new("My Fees", "Portal", "Fees")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("My Timetable", "bi-table", "Portal",
         [
             new("My Timetable", "Portal", "Timetable")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("My Report Card", "bi-award", "Portal",
         [
             new("My Report Card", "Portal", "ReportCard")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("Test Results", "bi-clipboard-check", "Portal",
         [
             new("Test Results", "Portal", "Tests")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("Exam Result", "bi-clipboard-data", "Portal",
         [
             new("Exam Result", "Portal", "ExamResult")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("Home Assignments", "bi-pencil-square", "Portal",
         [
             new("Home Assignments", "Portal", "Homework")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("Live Classes", "bi-camera-video", "Portal",
         [
             new("Live Classes", "Portal", "LiveClasses")
-        ], Role: "Student"),
+        ], Area: "Student"),
 
         new("Messages", "bi-chat-dots", "Messaging",
         [
             new("Messages", "Messages", "Index")
-        ], Role: "Admin")
+        ], Area: "Admin")
     ];
 
     /// <summary>Platform-owner-only menu: the cross-institute console.</summary>
@@ -318,18 +318,18 @@ public static class Navigation
         new("Platform Dashboard", "bi-speedometer2", "Super",
         [
             new("Platform Dashboard", "Dashboard", "Index")
-        ], Role: "Super"),
+        ], Area: "Super"),
 
         new("Institutes", "bi-buildings", "Super",
         [
             new("All Institutes", "Institutes", "Index"),
             new("Add Institute", "Institutes", "Create")
-        ], Role: "Super"),
+        ], Area: "Super"),
 
         new("Platform Users", "bi-people", "Super",
         [
             new("All Users", "Users", "Index")
-        ], Role: "Super")
+        ], Area: "Super")
     ];
 
     /// <summary>
@@ -342,11 +342,11 @@ public static class Navigation
         new("My Children", "bi-people", "Portal",
         [
             new("My Children", "Portal", "Index")
-        ], Role: "Parent"),
+        ], Area: "Parent"),
 
         new("Messages", "bi-chat-dots", "Messaging",
         [
             new("Messages", "Messages", "Index")
-        ], Role: "Admin")
+        ], Area: "Admin")
     ];
 }

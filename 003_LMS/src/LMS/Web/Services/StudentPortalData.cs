@@ -179,7 +179,7 @@ public sealed class StudentPortalData
     /// is passed on to the view. Built from the child's own data
     /// only.</summary>
     public async Task<StudentReportCardViewModel> ReportCardAsync(
-        Student me, bool print, CancellationToken ct)
+        Student me, bool forPrint, CancellationToken ct)
     {
         // the report card's qualitative section shows the most
         // recent rated exam
@@ -194,7 +194,7 @@ public sealed class StudentPortalData
         var model = new StudentReportCardViewModel
         {
             Student = me,
-            Print = print,
+            Print = forPrint,
             Attendance = AttendanceSummary.Of(await _db.StudentAttendance.AsNoTracking()
                 .Where(a => a.StudentId == me.Id).Select(a => a.Status).ToListAsync(ct)),
             Exams = await ExamOutcomesAsync(me, ct),

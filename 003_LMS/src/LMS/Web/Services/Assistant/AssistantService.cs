@@ -10,6 +10,7 @@ using LMS.Domain.Entities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.AI;
 using Microsoft.Extensions.Logging;
+using ChatMessage = Microsoft.Extensions.AI.ChatMessage;
 
 namespace LMS.Web.Services.Assistant;
 
@@ -189,8 +190,8 @@ public sealed class AssistantService
 
         var (sent, failed) = await this.broadcaster.SendAllAsync(recipients, action.Message,
             action.Kind == "fee_reminders" ? "FeeReminder" : "AiAssistant", ct);
-        // Partial success counts as Sent; Failed is used only when nothing went out, e.g. 3 sent
-        // and 2 failed gives Sent.
+        // Partial success counts as Done; Failed is used only when nothing went out, e.g. 3 sent
+        // and 2 failed gives Done.
         msg.ActionStatus = failed == 0 ? AiActionStatus.Done : sent == 0 ? AiActionStatus.Failed : AiActionStatus.Done;
         msg.ActionResult = $"{sent} SMS sent via {this.broadcaster.ProviderName}" + (failed > 0 ? $", {failed} failed (see the SMS log)." : ".");
         await this.db.SaveChangesAsync(ct);

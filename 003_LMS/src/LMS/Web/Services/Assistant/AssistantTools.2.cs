@@ -12,8 +12,6 @@ namespace LMS.Web.Services.Assistant;
 /// </summary>
 public sealed partial class AssistantTools
 {
-    private readonly ApplicationDbContext db;
-
     /// <summary>
     /// Returns an error object rather than throwing when the exam is missing.
     /// </summary>

@@ -11,7 +11,7 @@ public sealed partial class AssistantTools
     /// </summary>
     public async Task<object> SearchStudents(string? query = null, int? classId = null, string? status = "Active", int limit = 25, CancellationToken ct = default)
     {
-        var q = _db.Students.AsNoTracking();
+        var q = db.Students.AsNoTracking();
         // A null or unrecognised status falls back to Active rather than failing or returning
         // every status.
         var st = Enum.TryParse<Domain.Enums.StudentStatus>(status, true, out var parsed) ? parsed : Domain.Enums.StudentStatus.Active;
@@ -33,7 +33,7 @@ public sealed partial class AssistantTools
         // Months counts the end month too: with 12 and last = 2024-06-01, first = 2023-07-01.
         var first = last.AddMonths(-(months - 1));
 
-        var perMonth = await _db.FeeInvoices.AsNoTracking()
+        var perMonth = await db.FeeInvoices.AsNoTracking()
             .Where(i => i.Month >= first && i.Month <= last && i.Status != Domain.Enums.InvoiceStatus.Cancelled)
             .GroupBy(i => i.Month)
             .Select(g => new { Month = g.Key, Invoices = g.Count(), Billed = g.Sum(i => i.Total), Collected = g.Sum(i => i.Paid) })
@@ -41,7 +41,7 @@ public sealed partial class AssistantTools
 
         // Only the end month is split by class; invoices of students with no class share one
         // null-named group.
-        var perClass = await _db.FeeInvoices.AsNoTracking()
+        var perClass = await db.FeeInvoices.AsNoTracking()
             .Where(i => i.Month == last && i.Status != Domain.Enums.InvoiceStatus.Cancelled)
             .GroupBy(i => i.Student.Class!.Name)
             .Select(g => new { Class = g.Key, Billed = g.Sum(i => i.Total), Collected = g.Sum(i => i.Paid) })

@@ -1,4 +1,5 @@
 using System.Text.Json;
+using LMS.Application.Abstractions;
 using LMS.Application.Fees;
 using Microsoft.EntityFrameworkCore;
 using OpenAI.Chat;
@@ -8,7 +9,7 @@ namespace LMS.Web.Services.Assistant;
 /// <summary>
 /// The assistant's read-only tool belt. Fee figures are only included when the caller may view fees.
 /// </summary>
-public sealed partial class AssistantTools(SchoolContext db, Func<string, bool> hasPermission)
+public sealed partial class AssistantTools(IAppDbContext db, SmsBroadcaster broadcaster, AssistantTurn turn, Func<string, bool> hasPermission)
 {
     /// <summary>
     /// Returns an anonymous snapshot for the assistant; the fees member stays null unless the

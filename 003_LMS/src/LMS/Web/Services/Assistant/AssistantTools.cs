@@ -24,7 +24,7 @@ public sealed partial class AssistantTools
         if (string.Equals(who, "staff", StringComparison.OrdinalIgnoreCase))
         {
             // Staff attendance is company-wide by design — no class scope.
-            var staffRows = await _ctx.EmployeeAttendance.AsNoTracking()
+            var staffRows = await db.EmployeeAttendance.AsNoTracking()
                 .Where(a => a.Date >= start && a.Date <= end)
                 .GroupBy(a => new { a.Date, a.Status })
                 .Select(g => new { g.Key.Date, g.Key.Status, Count = g.Count() })
@@ -37,7 +37,7 @@ public sealed partial class AssistantTools
             };
         }
 
-        var rows = _ctx.StudentAttendance.AsNoTracking()
+        var rows = db.StudentAttendance.AsNoTracking()
             .Where(a => a.Date >= start && a.Date <= end);
         if (classId.HasValue) rows = rows.Where(a => a.ClassId == classId.Value);
 
@@ -67,5 +67,94 @@ public sealed partial class AssistantTools
                     Absent = g.Where(x => x.Status == AttendanceStatus.Absent).Sum(x => x.Count),
                 }),
         };
+    }
+}
+
+public sealed partial class AssistantTools
+{
+    private static readonly System.Text.Json.JsonSerializerOptions Json = new(System.Text.Json.JsonSerializerDefaults.Web);
+
+    public static string Serialize(object value) => System.Text.Json.JsonSerializer.Serialize(value, Json);
+
+    public static T? Deserialize<T>(string? json) => json is null ? default : System.Text.Json.JsonSerializer.Deserialize<T>(json, Json);
+
+    private static DateOnly Today => DateOnly.FromDateTime(DateTime.Today);
+
+    /// <summary>A yyyy-MM-dd date (or any invariant date); null when missing or unreadable.</summary>
+    private static DateOnly? ParseDate(string? s) =>
+        DateOnly.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : null;
+
+    /// <summary>The first of the month named by "yyyy-MM" or by any date in it; null when unreadable.</summary>
+    private static DateOnly? ParseMonth(string? s) =>
+        DateOnly.TryParseExact(s, "yyyy-MM", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var m) ? m
+        : ParseDate(s) is { } d ? new DateOnly(d.Year, d.Month, 1) : null;
+
+    /// <summary>Daily counts per status, oldest day first.</summary>
+    private static object PerDay(IEnumerable<(DateOnly Date, AttendanceStatus Status, int Count)> rows) =>
+        rows.GroupBy(r => r.Date).OrderBy(g => g.Key)
+            .Select(g => new { date = g.Key.ToString("yyyy-MM-dd"), counts = g.ToDictionary(x => x.Status.ToString(), x => x.Count) })
+            .ToList();
+
+    /// <summary>The tools this caller may use: each data tool needs the View permission of its module.</summary>
+    public IList<Microsoft.Extensions.AI.AITool> Build()
+    {
+        var tools = new List<Microsoft.Extensions.AI.AITool>();
+        void Add(bool allowed, Delegate fn, string name, string description)
+        {
+            if (allowed) tools.Add(Microsoft.Extensions.AI.AIFunctionFactory.Create(fn, name, description));
+        }
+        Add(hasPermission(Permissions.Dashboard.View), GetSchoolOverviewAsync, "get_school_overview",
+            "Today's snapshot of the school: students by status, today's attendance, employees, classes and (if permitted) this month's fees.");
+        Add(hasPermission(Permissions.Attendance.View), GetAttendanceReportAsync, "get_attendance_report",
+            "Attendance per day between from and to (yyyy-MM-dd). who is \"students\" or \"staff\"; classId narrows students to one class.");
+        Add(hasPermission(Permissions.Exams.View), ListExamsAsync, "list_exams", "The latest exams with their ids and dates.");
+        Add(hasPermission(Permissions.Exams.View), GetExamResultsAsync, "get_exam_results", "Average percentages per class and subject for one exam id.");
+        Add(hasPermission(Permissions.Fees.View), GetDefaulterStudentsAsync, "get_defaulter_students",
+            "Students with unpaid fee invoices, largest balance first; optional classId and month (yyyy-MM); limit caps the list.");
+        Add(hasPermission(Permissions.Fees.View), FeeBillingLast12Months, "get_fee_billing",
+            "Billed, collected and outstanding fees per month for up to 12 months ending upToMonth (yyyy-MM), and per class for the last month.");
+        Add(hasPermission(Permissions.Students.View), SearchStudents, "search_students",
+            "Find students by name or registration number; optional classId and status (Active, Inactive, Left, Graduated).");
+        Add(hasPermission(Permissions.Classes.View), ListClassesAsync, "list_classes", "Every class with its id, monthly fee, active students and class teacher.");
+        Add(true, ShowChart, "show_chart",
+            "Show a chart under the reply. type is \"bar\", \"line\" or \"pie\"; labels are the x-axis; each series has one value per label.");
+        Add(hasPermission(Permissions.Messaging.Manage), DraftSmsAsync, "draft_sms",
+            "Prepare (not send) an SMS. audience is \"all\" (every student's guardian), \"class\" (needs classId) or \"staff\". The message may use {placeholders}.");
+        Add(hasPermission(Permissions.Messaging.Manage) && hasPermission(Permissions.Fees.View), DraftFeeRemindersAsync, "draft_fee_reminders",
+            "Prepare (not send) pending-fee reminders to defaulters' guardians, optionally for one classId, using the school's Fee Reminder template unless a message is given.");
+        return tools;
+    }
+
+    private object ShowChart(string title, string type, string[] labels, ChartSeries[] series)
+    {
+        turn.Charts.Add(new AssistantChart(title, type, labels, series));
+        return new { shown = true };
+    }
+
+    private async Task<object> DraftSmsAsync(string audience, string message, int? classId, CancellationToken ct)
+    {
+        audience = audience?.Trim().ToLowerInvariant() switch { "class" => "class", "staff" => "staff", _ => "all" };
+        if (audience == "class" && classId is null) return new { error = "A class message needs the classId." };
+        var recipients = audience == "staff" ? await broadcaster.StaffAsync(ct)
+            : await broadcaster.StudentsAsync(audience == "class" ? classId : null, ct);
+        return await DraftAsync(AssistantSmsAction.SmsKind, audience, audience == "class" ? classId : null, message, recipients, ct);
+    }
+
+    private async Task<object> DraftFeeRemindersAsync(int? classId, string? message, CancellationToken ct)
+    {
+        message = string.IsNullOrWhiteSpace(message) ? await broadcaster.FeeReminderTemplateAsync(ct) : message;
+        if (string.IsNullOrWhiteSpace(message)) return new { error = "There is no Fee Reminder template; give the message text." };
+        var recipients = await broadcaster.FeeDefaultersAsync(classId, ct);
+        return await DraftAsync(AssistantSmsAction.FeeReminderKind, classId is null ? "all" : "class", classId, message, recipients, ct);
+    }
+
+    /// <summary>Attaches the draft to this turn; the user confirms it before anything is sent.</summary>
+    private async Task<object> DraftAsync(string kind, string audience, int? classId, string message, List<SmsRecipient> recipients, CancellationToken ct)
+    {
+        var className = classId is null ? null : await db.Classes.AsNoTracking().Where(c => c.Id == classId).Select(c => c.Name).FirstOrDefaultAsync(ct);
+        var preview = recipients.Count == 0 ? message
+            : LMS.Application.Communication.TemplateRenderer.Render(message, recipients[0].Values.ToDictionary(kv => kv.Key, kv => kv.Value ?? ""));
+        turn.Action = new AssistantSmsAction(kind, audience, classId, className, message, recipients.Count, preview);
+        return new { drafted = true, recipients = recipients.Count, preview };
     }
 }

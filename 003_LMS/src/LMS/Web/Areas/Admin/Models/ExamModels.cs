@@ -80,7 +80,7 @@ public sealed class MarksRow
     /// <summary>
     /// Keyed by subject id. A null mark with Absent false means nothing has been entered yet.
     /// </summary>
-    public Dictionary<int, (decimal? Marks, bool Absent)> Cells { get; set; } = [];
+    public Dictionary<int, (decimal? value, bool absent)> Cells { get; set; } = [];
 }
 
 public sealed class ExamMarksViewModel

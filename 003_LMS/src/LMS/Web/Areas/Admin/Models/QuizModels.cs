@@ -55,7 +55,7 @@ public sealed class TestResultsViewModel
     public List<(int Id, int SubjectId, string Name)> Subjects { get; set; } = [];
     public List<ClassTest> Tests { get; set; } = [];
     /// <summary>
-    /// Cells are keyed by test id, and Total is carried next to them per student row.
+    /// Cells are keyed by test id, and Percent is carried next to them per student row.
     /// </summary>
-    public List<(Student Student, Dictionary<int, (decimal? Marks, bool Absent)> Cells, decimal Total)> Rows { get; set; } = [];
+    public List<(Student Student, Dictionary<int, (decimal? Marks, bool Absent)> Cells, decimal Percent)> Rows { get; set; } = [];
 }

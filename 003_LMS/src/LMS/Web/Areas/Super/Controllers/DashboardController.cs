@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 namespace LMS.Web.Areas.Super.Controllers;
 
 [Area("Super")]
-[UserType(Domain.Enums.UserType.Admin)]
+[UserType(Domain.Enums.UserType.SuperAdmin)]
 public sealed class DashboardController : Controller
 {
     private readonly SuperData _data;
