@@ -6,9 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace LMS.Infrastructure.Persistence.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261105224140_LiveClassRoom")]
-    
     public partial class LiveClassRoom : Migration
     {
     }
