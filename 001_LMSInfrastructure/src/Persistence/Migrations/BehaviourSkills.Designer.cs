@@ -10,8 +10,6 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace LMS.Infrastructure.Persistence.Migrations
 {
-    [DbContext(typeof(AppDbContext))]
-    [Migration("20261106082215_BehaviourSkills")]
     public partial class BehaviourSkills : Migration
     {
     }
