@@ -1,0 +1,95 @@
+using System.Net;
+using Xunit;
+using System.Text.RegularExpressions;
+using LMS.Domain.Enums;
+using LMS.Web;
+using LMS.Web.Services;
+using LMS.Infrastructure.Persistence;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace LMS.Tests.Web;
+
+/// <summary>
+/// The web app built through LmsHost the way Program.cs does, on a temp SQLite file, served on a
+/// free loopback port. Seeds a school with its admin and a platform owner.
+/// </summary>
+public sealed class WebApp : IAsyncLifetime
+{
+    public const string AdminEmail = "admin@test.local", AdminPassword = "Admin12345";
+    public const string OwnerEmail = "owner@test.local", OwnerPassword = "Owner12345";
+    public string Dir { get; } = Directory.CreateTempSubdirectory("lms-web-").FullName;
+    public WebApplication App { get; private set; } = null!;
+    public Uri BaseAddress { get; private set; } = null!;
+    public int SchoolId { get; private set; }
+
+    public async Task InitializeAsync()
+    {
+        App = LmsHost.Build([], b =>
+        {
+            b.Environment.EnvironmentName = "Production";
+            b.WebHost.UseUrls("http://127.0.0.1:0");
+            b.Configuration.AddInMemoryCollection(new Dictionary<string, string?>
+            {
+                ["Database:Provider"] = "Sqlite",
+                ["ConnectionStrings:DefaultConnection"] = $"Data Source={Path.Combine(Dir, "lms.db")}",
+                ["Storage:Root"] = Path.Combine(Dir, "data"),
+                ["DataProtection:KeysPath"] = Path.Combine(Dir, "keys"),
+                ["Seed:SchoolName"] = "Test School",
+                ["Seed:AdminEmail"] = AdminEmail,
+                ["Seed:AdminPassword"] = AdminPassword,
+                ["Seed:SuperAdminEmail"] = OwnerEmail,
+                ["Seed:SuperAdminPassword"] = OwnerPassword,
+                ["Sms:Provider"] = "Log",
+                ["Logging:LogLevel:Default"] = "Warning",
+            });
+        });
+        await LmsHost.InitializeAsync(App);
+        await App.StartAsync();
+        BaseAddress = new Uri(App.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First());
+        using var scope = App.Services.CreateScope();
+        SchoolId = scope.ServiceProvider.GetRequiredService<AppDbContext>().Schools.IgnoreQueryFilters().First().Id;
+    }
+
+    public async Task DisposeAsync()
+    {
+        await App.StopAsync();
+        await App.DisposeAsync();
+        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        try { Directory.Delete(Dir, true); } catch (IOException) { }
+    }
+
+    /// <summary>A browser-like client: keeps cookies, doesn't follow redirects.</summary>
+    public HttpClient Client() =>
+        new(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { BaseAddress = BaseAddress };
+
+    /// <summary>Creates a login in the seeded school through the app's own LoginService.</summary>
+    public async Task CreateLoginAsync(string userName, string password, UserType type, string role)
+    {
+        using var scope = App.Services.CreateScope();
+        var r = await scope.ServiceProvider.GetRequiredService<LoginService>()
+            .CreateAsync(userName, password, userName, null, SchoolId, type, role);
+        Assert.True(r.Succeeded, string.Join(" ", r.Errors));
+    }
+
+    /// <summary>GETs the form page for its antiforgery token, then POSTs the fields to the action.</summary>
+    public static async Task<HttpResponseMessage> PostFormAsync(HttpClient c, string page, string action, Dictionary<string, string> fields)
+    {
+        var html = await (await c.GetAsync(page)).Content.ReadAsStringAsync();
+        var token = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        Assert.NotEmpty(token);
+        fields["__RequestVerificationToken"] = token;
+        return await c.PostAsync(action, new FormUrlEncodedContent(fields));
+    }
+
+    public static Task<HttpResponseMessage> SignInAsync(HttpClient c, string user, string password) =>
+        PostFormAsync(c, "/Account/Login", "/Account/Login", new() { ["UserName"] = user, ["Password"] = password });
+}
+
+[CollectionDefinition("web")]
+public sealed class WebCollection : ICollectionFixture<WebApp>;
