@@ -65,4 +65,20 @@ public class AppDbContextTests
         Assert.True(row.CreatedOn >= before);
         Assert.Equal("Karim", row.Father.Name); // the owned parent details stay with the row
     }
+
+    [Fact]
+    public async Task Decimal_sums_averages_and_ordering_run_in_the_database_on_sqlite()
+    {
+        using var file = new SqliteDb();
+        using var db = file.Open(new TestUser(1));
+        db.Schools.Add(new School { Name = "One" });
+        db.Classes.AddRange(new SchoolClass { Name = "A", MonthlyFee = 1500.50m }, new SchoolClass { Name = "B", MonthlyFee = 999.25m },
+            new SchoolClass { Name = "C", MonthlyFee = 10m, SchoolId = 2 });
+        await db.SaveChangesAsync();
+
+        Assert.Equal(2499.75m, await db.Classes.SumAsync(c => c.MonthlyFee));
+        Assert.Equal(1249.875m, await db.Classes.AverageAsync(c => c.MonthlyFee));
+        Assert.Equal(["B", "A"], await db.Classes.OrderBy(c => c.MonthlyFee).Select(c => c.Name).ToListAsync());
+        Assert.Equal([2499.75m], await db.Classes.GroupBy(c => c.SchoolId).Select(g => g.Sum(c => c.MonthlyFee)).ToListAsync());
+    }
 }
