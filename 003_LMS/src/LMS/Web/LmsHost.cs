@@ -106,6 +106,10 @@ public static class LmsHost
             Directory.CreateDirectory(storageRoot);
             app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(storageRoot) });
         }
+        // Installers listed on the download page.
+        var downloads = LMS.Web.Controllers.DownloadController.DownloadsPath(config, app.Environment.ContentRootPath);
+        if (Directory.Exists(downloads))
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(downloads), RequestPath = "/downloads", ServeUnknownFileTypes = true });
         app.UseRouting();
         app.UseAuthentication();
         app.UseAuthorization();
