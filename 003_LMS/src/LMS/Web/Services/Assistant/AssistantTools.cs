@@ -153,7 +153,7 @@ public sealed partial class AssistantTools
     {
         var className = classId is null ? null : await db.Classes.AsNoTracking().Where(c => c.Id == classId).Select(c => c.Name).FirstOrDefaultAsync(ct);
         var preview = recipients.Count == 0 ? message
-            : LMS.Application.Communication.TemplateRenderer.Render(message, recipients[0].Values.ToDictionary(kv => kv.Key, kv => kv.Value ?? ""));
+            : LMS.Application.Communication.TemplateRenderer.Render(message, recipients[0].Values);
         turn.Action = new AssistantSmsAction(kind, audience, classId, className, message, recipients.Count, preview);
         return new { drafted = true, recipients = recipients.Count, preview };
     }
