@@ -89,6 +89,35 @@ public sealed class WebApp : IAsyncLifetime
 
     public static Task<HttpResponseMessage> SignInAsync(HttpClient c, string user, string password) =>
         PostFormAsync(c, "/Account/Login", "/Account/Login", new() { ["UserName"] = user, ["Password"] = password });
+
+    /// <summary>A new client signed in as the given user (the seeded school admin by default).</summary>
+    public async Task<HttpClient> SignedInAsync(string user = AdminEmail, string password = AdminPassword)
+    {
+        var c = Client();
+        Assert.Equal(HttpStatusCode.Redirect, (await SignInAsync(c, user, password)).StatusCode);
+        return c;
+    }
+
+    /// <summary>POSTs the fields with the signed-in user's antiforgery token (taken from the password page).</summary>
+    public static Task<HttpResponseMessage> PostAsync(HttpClient c, string action, Dictionary<string, string> fields) =>
+        PostFormAsync(c, "/Account/ChangePassword", action, fields);
+
+    /// <summary>Adds a class through Classes/Save and returns its id.</summary>
+    public static async Task<int> CreateClassAsync(HttpClient c, string name, decimal monthlyFee = 0)
+    {
+        var r = await PostAsync(c, "/Admin/Classes/Save", new() { ["Name"] = name, ["MonthlyFee"] = monthlyFee.ToString(System.Globalization.CultureInfo.InvariantCulture) });
+        return int.Parse(Regex.Match(r.Headers.Location!.OriginalString, @"classId=(\d+)").Groups[1].Value);
+    }
+
+    /// <summary>Adds a student through Students/Save and returns its id.</summary>
+    public static async Task<int> CreateStudentAsync(HttpClient c, int classId, string name, string registrationNo, Dictionary<string, string>? more = null)
+    {
+        var fields = new Dictionary<string, string> { ["Name"] = name, ["RegistrationNo"] = registrationNo, ["ClassId"] = classId.ToString(), ["AdmissionDate"] = DateTime.Today.ToString("yyyy-MM-dd") };
+        foreach (var (k, v) in more ?? []) fields[k] = v;
+        var r = await PostAsync(c, "/Admin/Students/Save", fields);
+        Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
+        return int.Parse(r.Headers.Location!.OriginalString.Split('/', '?', '=').Last());
+    }
 }
 
 [CollectionDefinition("web")]
