@@ -29,7 +29,7 @@ public sealed class AccountTests(WebApp web)
         // The new school got its defaults once: system ledger heads and a settings row.
         Assert.Equal(1, await db.SchoolSettings.IgnoreQueryFilters().CountAsync());
         Assert.Equal(LMS.Application.Accounts.SystemHeads.Defaults(web.SchoolId).Count(),
-            await db.AccountHeads.IgnoreQueryFilters().CountAsync());
+            await db.AccountHeads.IgnoreQueryFilters().CountAsync(h => !h.IsDeleted));
     }
 
     [Fact]
