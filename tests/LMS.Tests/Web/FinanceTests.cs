@@ -12,6 +12,9 @@ namespace LMS.Tests.Web;
 [Collection("web")]
 public sealed class FinanceTests(WebApp web)
 {
+    private static string N(decimal amount) => amount.ToString("N0");
+    private static readonly string April = new DateOnly(2030, 4, 1).ToString("MMMM yyyy");
+
     private async Task<T> Query<T>(Func<AppDbContext, Task<T>> read)
     {
         using var scope = web.App.Services.CreateScope();
@@ -50,7 +53,7 @@ public sealed class FinanceTests(WebApp web)
         var html = await Follow(c, await WebApp.PostAsync(c, "/Admin/Fees/AddParticular", new()
             { ["Input.Name"] = "I9 Lab fee", ["Input.Amount"] = "250", ["Input.Month"] = "2030-06", ["Input.ClassId"] = cls.ToString() }));
         Assert.Contains("I9 Lab fee", html);
-        Assert.Contains("Jun 2030", html);
+        Assert.Contains(new DateOnly(2030, 6, 1).ToString("MMM yyyy"), html);
 
         var bad = await WebApp.PostAsync(c, "/Admin/Fees/AddParticular", new()
             { ["Input.Name"] = "I9 Bad", ["Input.Amount"] = "1", ["Input.Month"] = "2030-13", ["Input.StudentRegNo"] = "I9-NONE" });
@@ -79,7 +82,7 @@ public sealed class FinanceTests(WebApp web)
         // January: tuition 2000 + exam fee 300, printed straight after.
         var print = await Follow(c, await Generate(c, cls, "2030-01"));
         Assert.Contains("I9 Exam fee", print);
-        Assert.Contains("2,300", print);
+        Assert.Contains(N(2300), print);
 
         // A second run for the same month bills nobody.
         var again = await Follow(c, await Generate(c, cls, "2030-01"));
@@ -89,7 +92,7 @@ public sealed class FinanceTests(WebApp web)
         // February carries January's unpaid 2300 forward: 2000 + 2300 = 4300.
         print = await Follow(c, await Generate(c, cls, "2030-02"));
         Assert.Contains("Previous balance", print);
-        Assert.Contains("4,300", print);
+        Assert.Contains(N(4300), print);
         var invoices = await Query(db => db.FeeInvoices.IgnoreQueryFilters().Where(i => i.StudentId == student).OrderBy(i => i.Month).ToListAsync());
         Assert.Equal([InvoiceStatus.CarriedForward, InvoiceStatus.Unpaid], invoices.Select(i => i.Status));
         Assert.Equal([2300m, 4300m], invoices.Select(i => i.Total));
@@ -116,19 +119,19 @@ public sealed class FinanceTests(WebApp web)
 
         var counter = await Page(c, "/Admin/Fees/Collect?q=I9-COL1");
         Assert.Contains(invoice.InvoiceNo, counter);
-        Assert.Contains("3,000", counter);
+        Assert.Contains(N(3000), counter);
 
         Dictionary<string, string> Payment(string amount) => new()
             { ["InvoiceId"] = invoice.Id.ToString(), ["Amount"] = amount, ["Date"] = "2030-03-05", ["Method"] = "Cash", ["ReturnQuery"] = "?q=I9-COL1" };
         var html = await Follow(c, await WebApp.PostAsync(c, "/Admin/Fees/Pay", Payment("1200")));
-        Assert.Contains("Received 1,200 for I9 Bilal", html);
+        Assert.Contains($"Received {N(1200)} for I9 Bilal", html);
         var receiptId = Regex.Match(html, @"/Admin/Fees/Receipt/(\d+)").Groups[1].Value;
         var receipt = await Page(c, $"/Admin/Fees/Receipt/{receiptId}");
-        Assert.Contains("1,200", receipt);
-        Assert.Contains("1,800", receipt);   // remaining balance
+        Assert.Contains(N(1200), receipt);
+        Assert.Contains(N(1800), receipt);   // remaining balance
 
         html = await Follow(c, await WebApp.PostAsync(c, "/Admin/Fees/Pay", Payment("1801")));
-        Assert.Contains("Amount exceeds the outstanding 1,800", html);
+        Assert.Contains($"Amount exceeds the outstanding {N(1800)}", html);
 
         var saved = await Query(db => db.FeeInvoices.IgnoreQueryFilters().Include(i => i.Payments).SingleAsync(i => i.Id == invoice.Id));
         Assert.Equal((1200m, InvoiceStatus.Partial), (saved.Paid, saved.Status));
@@ -154,7 +157,7 @@ public sealed class FinanceTests(WebApp web)
         var html = await Page(c, $"/Admin/Fees/Defaulters?classId={cls}");
         Assert.Contains("I9 Danish", html);
         Assert.Contains("1 defaulter(s)", html);
-        Assert.Contains("1,500", html);
+        Assert.Contains(N(1500), html);
     }
 
     [Fact]
@@ -190,16 +193,16 @@ public sealed class FinanceTests(WebApp web)
         Task<HttpResponseMessage> Add(string type, string head, string date, string amount) =>
             WebApp.PostAsync(c, "/Admin/Accounts/AddEntry", new()
             { ["Type"] = type, ["AccountHeadId"] = heads[head].ToString(), ["Date"] = date, ["Amount"] = amount, ["Description"] = "I9 entry" });
-        Assert.Contains("Income of 5,000 recorded.", await Follow(c, await Add("Income", "Other Income", "1991-03-05", "5000")));
+        Assert.Contains($"Income of {N(5000)} recorded.", await Follow(c, await Add("Income", "Other Income", "1991-03-05", "5000")));
         await Add("Expense", "Rent", "1991-03-06", "1200");
         await Add("Income", "Other Income", "1991-03-07", "300");
         var wrong = await Add("Expense", "Other Income", "1991-03-08", "10");
         Assert.Contains("Choose an expense head.", await wrong.Content.ReadAsStringAsync());
 
         var html = await Page(c, "/Admin/Accounts/Statement?from=1991-03-01&to=1991-03-31");
-        var balances = Regex.Matches(html, @"<td class=""text-end"">([\d,]+)</td>\s*</tr>").Select(m => m.Groups[1].Value);
-        Assert.Equal(["5,000", "3,800", "4,100"], balances);
-        Assert.Matches(@"id=""closing-balance"">\S* 4,100<", html);
+        var balances = Regex.Matches(html, @"<td class=""text-end"">([^<]+)</td>\s*</tr>").Select(m => m.Groups[1].Value);
+        Assert.Equal([N(5000), N(3800), N(4100)], balances);
+        Assert.Matches($@"id=""closing-balance"">[^<]* {Regex.Escape(N(4100))}<", html);
 
         var ids = await Query(db => db.LedgerEntries.IgnoreQueryFilters().Where(e => e.Description == "I9 entry").Select(e => e.Id).ToListAsync());
         foreach (var id in ids)
@@ -224,13 +227,13 @@ public sealed class FinanceTests(WebApp web)
             ["Bonus"] = "5000", ["Deduction"] = "2000", ["Method"] = "Bank",
         };
         var html = await Follow(c, await WebApp.PostAsync(c, "/Admin/Salary/Pay", Slip()));
-        Assert.Contains("Paid 43,000 to I9 Imran for April 2030", html);
+        Assert.Contains($"Paid {N(43000)} to I9 Imran for {April}", html);
         var slipId = Regex.Match(html, @"/Admin/Salary/Slip/(\d+)").Groups[1].Value;
-        Assert.Contains("43,000", await Page(c, $"/Admin/Salary/Slip/{slipId}"));
+        Assert.Contains(N(43000), await Page(c, $"/Admin/Salary/Slip/{slipId}"));
         Assert.Contains("I9 Imran", await Page(c, "/Admin/Salary?month=2030-04"));
 
         var again = await WebApp.PostAsync(c, "/Admin/Salary/Pay", Slip());
-        Assert.Contains("I9 Imran has already been paid for April 2030.", await again.Content.ReadAsStringAsync());
+        Assert.Contains($"I9 Imran has already been paid for {April}.", await again.Content.ReadAsStringAsync());
 
         var slip = await Query(db => db.SalaryPayments.IgnoreQueryFilters().SingleAsync(s => s.Id == int.Parse(slipId)));
         var entry = await Query(db => db.LedgerEntries.IgnoreQueryFilters().Include(e => e.AccountHead).SingleAsync(e => e.Id == slip.LedgerEntryId));
