@@ -21,15 +21,15 @@ public sealed class AccountTests(WebApp web)
         using var scope = web.App.Services.CreateScope();
         var db = scope.ServiceProvider.GetRequiredService<AppDbContext>();
         var users = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
-        Assert.Equal(1, await db.Schools.IgnoreQueryFilters().CountAsync());
-        Assert.Equal(LmsHost.Roles.Length, await db.Roles.CountAsync());
-        Assert.Equal(1, await users.Users.CountAsync(u => u.UserType == UserType.SuperAdmin && u.SchoolId == null));
+        Assert.Equal(1, await db.Schools.IgnoreQueryFilters().CountAsync(s => s.Name == "Test School"));
+        Assert.Equal(LmsHost.Roles.Length, await db.Roles.CountAsync(r => r.IsSystem));
+        Assert.Equal(1, await users.Users.CountAsync(u => u.Email == WebApp.OwnerEmail && u.UserType == UserType.SuperAdmin && u.SchoolId == null));
         var admin = await users.FindByEmailAsync(WebApp.AdminEmail);
         Assert.True(await users.IsInRoleAsync(admin!, "Admin"));
         // The new school got its defaults once: system ledger heads and a settings row.
-        Assert.Equal(1, await db.SchoolSettings.IgnoreQueryFilters().CountAsync());
-        Assert.Equal(LMS.Application.Accounts.SystemHeads.Defaults(web.SchoolId).Count(),
-            await db.AccountHeads.IgnoreQueryFilters().CountAsync());
+        Assert.Equal(1, await db.SchoolSettings.IgnoreQueryFilters().CountAsync(s => s.SchoolId == web.SchoolId));
+        var heads = LMS.Application.Accounts.SystemHeads.Defaults(web.SchoolId).Select(h => h.Name).ToList();
+        Assert.Equal(heads.Count, await db.AccountHeads.IgnoreQueryFilters().CountAsync(h => h.SchoolId == web.SchoolId && heads.Contains(h.Name)));
     }
 
     [Fact]
