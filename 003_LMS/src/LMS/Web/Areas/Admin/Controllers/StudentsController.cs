@@ -527,8 +527,10 @@ public class StudentsController(
     public async Task<IActionResult> IdCards(int? classId, int? id, CancellationToken ct)
     {
         ViewData["Title"] = "Student ID Cards";
+        ViewBag.Classes = await ClassOptions(ct);
+        ViewBag.ClassId = classId;
         // Only active students within the teacher's scope appear. With neither id nor classId
-        // given, the view gets an empty list and no class choices.
+        // given, the view gets an empty list and the class choices.
         var query = (await teacherScope.Students(ct))
             .Include(s => s.Class)
             .Where(s => s.Status == StudentStatus.Active);
@@ -539,8 +541,6 @@ public class StudentsController(
         else
             return View(new List<Student>());
 
-        ViewBag.Classes = await ClassOptions(ct);
-        ViewBag.ClassId = classId;
         return View(await query.OrderBy(s => s.Name).ToListAsync(ct));
     }
 
