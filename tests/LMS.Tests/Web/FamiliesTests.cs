@@ -27,6 +27,7 @@ public sealed class FamiliesTests(WebApp web)
         Assert.Contains("i8parent", await (await c.GetAsync(edit)).Content.ReadAsStringAsync());
         var parent = await web.SignedInAsync("i8parent", "Parent123");
         Assert.Equal("/Parent", (await parent.GetAsync("/")).Headers.Location!.OriginalString);
+        Assert.Contains("I8-0401", await (await parent.GetAsync($"/Parent/Child/{student}/AdmissionLetter")).Content.ReadAsStringAsync());
 
         // A login name already taken is refused for another family.
         var other = (await WebApp.PostAsync(c, "/Admin/Families/Save", new() { ["Name"] = "I8 Other Family" })).Headers.Location!.OriginalString;
