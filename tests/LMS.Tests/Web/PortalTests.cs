@@ -99,15 +99,15 @@ public sealed class PortalTests(WebApp web)
 
         Assert.Contains(p.Name, await Page(c, "/Parent"));
         var child = $"/Parent/Child/{p.Id}";
-        foreach (var section in new[] { "Attendance", "Timetable", "Results", "ReportCard", "ExamResult", "AdmissionLetter" })
+        foreach (var section in new[] { $"Attendance?month={DateTime.Today:yyyy-MM}", "Timetable", "Results", "ReportCard", "ExamResult", "AdmissionLetter" })
             Assert.Contains(p.Name, await Page(c, $"{child}/{section}"));
         var fees = await Page(c, $"{child}/Fees");
         Assert.Contains(p.Name, await Page(c, $"{child}/Invoice?id={Id(fees, "Invoice")}"));
         Assert.Contains("400", await Page(c, $"{child}/Receipt?id={Id(fees, "Receipt")}"));
         Assert.Contains(p.Name, await Page(c, $"{child}/ReportCard?print=true"));
-        Assert.Contains("I14 P1 Quiz", await Page(c, $"{child}/Tests"));
-        Assert.Contains("I14 P1 read chapter one", await Page(c, $"{child}/Homework"));
-        var live = await Page(c, $"{child}/LiveClasses");
+        Assert.Contains("I14 P1 Quiz", await Page(c, $"{child}/Tests?subjectId={p.SubjectId}&from={Today}&to={Today}"));
+        Assert.Contains("I14 P1 read chapter one", await Page(c, $"{child}/Homework?date={Today}&subjectId={p.SubjectId}"));
+        var live = await Page(c, $"{child}/LiveClasses?filter=week");
         Assert.Contains("I14 P1 Live", await Page(c, $"{child}/Join/{Id(live, "Join")}"));
     }
 

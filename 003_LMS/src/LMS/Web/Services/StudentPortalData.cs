@@ -111,7 +111,7 @@ public sealed class StudentPortalData
         // Only the three most recent outcomes are shown, in the order ExamOutcomesAsync returns
         // them.
         summary.Exams = exams.Take(3).ToList();
-        // Waived invoices are left out. The six latest months are kept, newest first.
+        // Cancelled invoices are left out. The six latest months are kept, newest first.
         summary.Invoices = await _db.FeeInvoices.AsNoTracking()
             .Where(i => i.StudentId == me.Id && i.Status != InvoiceStatus.Cancelled)
             .OrderByDescending(i => i.Month).Take(6).ToListAsync(ct);
@@ -175,7 +175,7 @@ public sealed class StudentPortalData
         return model;
     }
 
-    /// <summary>The page-centric report card. <paramref name="print"/>
+    /// <summary>The page-centric report card. <paramref name="forPrint"/>
     /// is passed on to the view. Built from the child's own data
     /// only.</summary>
     public async Task<StudentReportCardViewModel> ReportCardAsync(

@@ -65,7 +65,7 @@ public class PortalController(IAppDbContext db, ICurrentUser currentUser, Studen
             .Where(a => ids.Contains(a.StudentId) && a.Date == Today)
             .ToDictionaryAsync(a => a.StudentId, a => a.Status, ct);
 
-        // Only Due and Overdue invoices count toward the balances on the cards. Paid and cancelled
+        // Only Unpaid and Partial invoices count toward the balances on the cards. Paid and cancelled
         // invoices are left out.
         var open = await db.FeeInvoices.AsNoTracking()
             .Where(i => ids.Contains(i.StudentId) && (i.Status == InvoiceStatus.Unpaid || i.Status == InvoiceStatus.Partial))
@@ -132,7 +132,7 @@ public class PortalController(IAppDbContext db, ICurrentUser currentUser, Studen
         if (me == null) return NotFound();
         Tabs(me, "Fees");
 
-        // Cancelled invoices are hidden. The balance below counts only Due and Overdue invoices,
+        // Cancelled invoices are hidden. The balance below counts only Unpaid and Partial invoices,
         // so a paid invoice is listed but adds nothing.
         var invoices = await db.FeeInvoices.AsNoTracking().Include(i => i.Lines)
             .Where(i => i.StudentId == me.Id && i.Status != InvoiceStatus.Cancelled)
