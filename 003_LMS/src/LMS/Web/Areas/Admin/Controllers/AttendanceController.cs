@@ -357,7 +357,7 @@ public class AttendanceController : Controller
             // who was not present that day
             c.NotPresent = list.Where(x => x.Status != AttendanceStatus.Present)
                 .OrderBy(x => x.Status).ThenBy(x => x.Name)
-                .Select(x => (x.Name, x.RegistrationNo, x.Status)).ToList();
+                .Select(x => (x.RegistrationNo, x.Name, x.Status)).ToList();
         }
 
         // staff attendance is office-only — teachers see student stats only

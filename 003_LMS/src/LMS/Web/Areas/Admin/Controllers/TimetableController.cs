@@ -61,6 +61,9 @@ public class TimetableController : Controller
         // Rows whose name is blank are dropped before checking and saving, so clearing a name
         // removes that period; it is then refused below if a lesson uses it.
         model.Rows = model.Rows.Where(r => !string.IsNullOrWhiteSpace(r.Name)).ToList();
+        // The dropped rows' "name required" errors from binding go with them.
+        foreach (var key in ModelState.Keys.Where(k => k.EndsWith(".Name") && string.IsNullOrWhiteSpace(ModelState[k]!.AttemptedValue)).ToList())
+            ModelState.Remove(key);
 
         foreach (var error in TimetableRules.ValidatePeriods(model.Rows.Select(r => new Period
         {

@@ -254,8 +254,8 @@ public sealed class HomeworkEditViewModel
     [Required, StringLength(4000), Display(Name = "Homework details")]
     public string Details { get; set; } = string.Empty;
 
-    /// <summary>The class's assigned subjects as (subjectId, teacherId, subjectName) rows.</summary>
-    public List<(int subjectId, int teacherId, string subjectName)> Subjects { get; set; } = [];
+    /// <summary>The subjects the user may set homework for, as (subjectId, classId, subjectName) rows.</summary>
+    public List<(int subjectId, int classId, string subjectName)> Subjects { get; set; } = [];
 
     public IEnumerable<SelectListItem> Classes { get; set; } = [];
     public IEnumerable<SelectListItem> Teachers { get; set; } = [];
