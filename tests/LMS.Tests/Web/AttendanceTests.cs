@@ -34,7 +34,7 @@ public sealed class AttendanceTests(WebApp web)
     private static async Task<string> DeviceKeyAsync(HttpClient c, string name)
     {
         var html = await c.GetStringAsync("/Admin/Attendance/Devices");
-        return Regex.Match(html, "fw-semibold\">" + Regex.Escape(name) + "\\s(?s:.*?)user-select-all\">([0-9a-f]{40})<").Groups[1].Value;
+        return Regex.Match(html, "fw-semibold\">" + Regex.Escape(name) + "\\s(?s:.*?)user-select-all[^\"]*\">([0-9a-f]{40})<").Groups[1].Value;
     }
 
     private Task<HttpResponseMessage> ApiAsync(string key, string method, object? body = null)

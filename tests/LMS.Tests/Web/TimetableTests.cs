@@ -8,16 +8,19 @@ namespace LMS.Tests.Web;
 [Collection("web")]
 public sealed class TimetableTests(WebApp web)
 {
-    /// <summary>Posts the periods form back as the page shows it (the stored periods, or the default day when none are).</summary>
-    internal static async Task SavePeriodsAsync(HttpClient c)
+    /// <summary>The periods form as the page shows it (the stored periods, or the default day when none are, and blank rows).</summary>
+    private static async Task<Dictionary<string, string>> PeriodFieldsAsync(HttpClient c)
     {
         var html = await c.GetStringAsync("/Admin/Timetable/Periods");
         var fields = new Dictionary<string, string>();
         foreach (Match m in Regex.Matches(html, "<input[^>]*name=\"(Rows\\[\\d+\\]\\.\\w+)\"[^>]*>"))
             if (!m.Value.Contains("checkbox") || m.Value.Contains("checked"))
                 fields.TryAdd(m.Groups[1].Value, WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value));
-        Assert.Contains("period(s) saved", await AttendanceTests.FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Timetable/Periods", fields)));
+        return fields;
     }
+
+    internal static async Task SavePeriodsAsync(HttpClient c) =>
+        Assert.Contains("period(s) saved", await AttendanceTests.FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Timetable/Periods", await PeriodFieldsAsync(c))));
 
     private static async Task<int> ClassWithSubjectAsync(HttpClient c, string className, string subject)
     {
@@ -48,6 +51,10 @@ public sealed class TimetableTests(WebApp web)
 
         var clash = await AttendanceTests.FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Timetable", Lesson(b, "I10 Art")));
         Assert.Contains($"Not saved. Teacher already busy: I10 Tia Teacher on {day}", clash);
+
+        var periods = await PeriodFieldsAsync(c);   // a period in use cannot be removed by clearing its name
+        periods[periods.First(f => f.Key.EndsWith(".Id") && f.Value == period).Key.Replace(".Id", ".Name")] = "";
+        Assert.Contains("cannot be removed", await (await WebApp.PostAsync(c, "/Admin/Timetable/Periods", periods)).Content.ReadAsStringAsync());
 
         var week = await c.GetStringAsync($"/Admin/Timetable/Teacher?teacherId={teacher}");
         Assert.Contains("1 lesson(s) per week", week);
