@@ -173,7 +173,7 @@ public class TimetableController : Controller
                 .Select(s => new { s.Id, s.Name })
                 .ToListAsync(ct);
             model.Subjects = subjects.Select(s => (s.Id, s.Name)).ToList();
-            // Only permanent employees are offered as teachers here, though saving accepts any
+            // Only active employees are offered as teachers here, though saving accepts any
             // employee id.
             var teachers = await db.Employees.AsNoTracking().Where(e => e.Status == EmployeeStatus.Active).OrderBy(e => e.Name)
                 .Select(e => new { e.Id, e.Name })
