@@ -61,6 +61,9 @@ public class TimetableController : Controller
         // Rows whose name is blank are dropped before checking and saving, so clearing a name
         // removes that period; it is then refused below if a lesson uses it.
         model.Rows = model.Rows.Where(r => !string.IsNullOrWhiteSpace(r.Name)).ToList();
+        // The dropped rows' "name required" errors from binding go with them.
+        foreach (var key in ModelState.Keys.Where(k => k.EndsWith(".Name") && string.IsNullOrWhiteSpace(ModelState[k]!.AttemptedValue)).ToList())
+            ModelState.Remove(key);
 
         foreach (var error in TimetableRules.ValidatePeriods(model.Rows.Select(r => new Period
         {
@@ -170,7 +173,7 @@ public class TimetableController : Controller
                 .Select(s => new { s.Id, s.Name })
                 .ToListAsync(ct);
             model.Subjects = subjects.Select(s => (s.Id, s.Name)).ToList();
-            // Only permanent employees are offered as teachers here, though saving accepts any
+            // Only active employees are offered as teachers here, though saving accepts any
             // employee id.
             var teachers = await db.Employees.AsNoTracking().Where(e => e.Status == EmployeeStatus.Active).OrderBy(e => e.Name)
                 .Select(e => new { e.Id, e.Name })
