@@ -1,4 +1,5 @@
 using LMS.Application.Abstractions;
+using LMS.Application.QuestionBank;
 using LMS.Application.Scoping;
 using LMS.Domain.Entities;
 using LMS.Domain.Enums;
@@ -209,6 +210,48 @@ public class QuestionBankController : Controller
 
     [HttpPost]
     [HasPermission("QuestionBank.Manage")]
+    public async Task<IActionResult> Save(QuestionEditViewModel m, CancellationToken ct)
+    {
+        if (m.ClassId is { } cid && m.SubjectId is { } sid)
+        {
+            if (!await _db.Subjects.AnyAsync(s => s.Id == sid && s.ClassId == cid, ct))
+                ModelState.AddModelError(nameof(m.SubjectId), "Choose a subject of the selected class.");
+            else if (!await Allowed(cid, sid, ct))
+                return Forbid();
+        }
+        if (m.ChapterId is { } chapterId && !await _db.Chapters.AnyAsync(c => c.Id == chapterId && c.SubjectId == m.SubjectId, ct))
+            ModelState.AddModelError(nameof(m.ChapterId), "Choose a chapter of the selected subject.");
+
+        var x = m.Id is { } id ? await _db.Questions.Include(q => q.Subject).FirstOrDefaultAsync(q => q.Id == id, ct) : new Question();
+        if (x is null)
+            return NotFound();
+        if (m.Id is not null && !await Allowed(x.Subject.ClassId, x.SubjectId, ct))
+            return Forbid();
+        x.SubjectId = m.SubjectId ?? 0;
+        x.ChapterId = m.ChapterId;
+        x.Type = m.Type;
+        x.Difficulty = m.Difficulty;
+        x.Text = m.Text?.Trim() ?? "";
+        x.Marks = m.Marks;
+        x.OptionA = Clean(m.OptionA);
+        x.OptionB = Clean(m.OptionB);
+        x.OptionC = Clean(m.OptionC);
+        x.OptionD = Clean(m.OptionD);
+        x.Answer = Clean(m.Answer);
+        foreach (var problem in PaperBuilder.Validate(x))
+            ModelState.AddModelError("", problem);
+        if (!ModelState.IsValid)
+            return View("EditQuestion", await FillQuestion(m, ct));
+
+        if (m.Id is null)
+            _db.Questions.Add(x);
+        await _db.SaveChangesAsync(ct);
+        TempData["Success"] = "Question saved.";
+        return RedirectToAction(nameof(Questions), new { classId = m.ClassId, subjectId = m.SubjectId });
+    }
+
+    [HttpPost]
+    [HasPermission("QuestionBank.Manage")]
     public async Task<IActionResult> Delete(int id, CancellationToken ct)
     {
         var x = await _db.Questions.Include(q => q.Subject).FirstOrDefaultAsync(q => q.Id == id, ct);
@@ -264,6 +307,56 @@ public class QuestionBankController : Controller
     {
         var model = await FillPaper(new CreatePaperViewModel { ClassId = classId, SubjectId = subjectId }, ct);
         return View(model);
+    }
+
+    [HttpPost]
+    [HasPermission("QuestionBank.Manage")]
+    public async Task<IActionResult> CreatePaper(CreatePaperViewModel m, CancellationToken ct)
+    {
+        if (m.ClassId is { } cid && m.SubjectId is { } sid)
+        {
+            if (!await _db.Subjects.AnyAsync(s => s.Id == sid && s.ClassId == cid, ct))
+                ModelState.AddModelError(nameof(m.SubjectId), "Choose a subject of the selected class.");
+            else if (!await Allowed(cid, sid, ct))
+                return Forbid();
+        }
+        if (!ModelState.IsValid)
+            return View(await FillPaper(m, ct));
+
+        var bank = await _db.Questions.AsNoTracking().Where(q => q.SubjectId == m.SubjectId).ToListAsync(ct);
+        // A manual paper takes the ticked questions of this subject; an automatic one draws the
+        // counts per type from the bank.
+        var (picked, shortfalls) = m.Mode == "manual"
+            ? (bank.Where(q => m.QuestionIds.Contains(q.Id)).OrderBy(q => PaperBuilder.SectionOrder(q.Type)).ToList(), new List<string>())
+            : PaperBuilder.Pick(bank,
+            [
+                new(QuestionType.MultipleChoice, m.McqCount), new(QuestionType.TrueFalse, m.TrueFalseCount),
+                new(QuestionType.FillInTheBlank, m.FillCount), new(QuestionType.ShortAnswer, m.ShortCount),
+                new(QuestionType.LongAnswer, m.LongCount),
+            ]);
+        if (picked.Count == 0)
+        {
+            ModelState.AddModelError("", "No questions were picked for the paper.");
+            return View(await FillPaper(m, ct));
+        }
+
+        var paper = new QuestionPaper
+        {
+            ClassId = m.ClassId!.Value,
+            SubjectId = m.SubjectId!.Value,
+            ExamId = m.ExamId,
+            Title = m.Title.Trim(),
+            Date = m.Date,
+            DurationMinutes = m.DurationMinutes,
+            Instructions = Clean(m.Instructions),
+            Items = picked.Select((q, i) => new QuestionPaperItem { QuestionId = q.Id, Marks = q.Marks, SortOrder = i + 1 }).ToList(),
+        };
+        paper.TotalMarks = PaperBuilder.TotalMarks(paper.Items);
+        _db.QuestionPapers.Add(paper);
+        await _db.SaveChangesAsync(ct);
+        TempData[shortfalls.Count > 0 ? "Error" : "Success"] =
+            $"Paper \"{paper.Title}\" created: {picked.Count} question(s), {paper.TotalMarks:0.##} marks.{(shortfalls.Count > 0 ? " Short: " + string.Join(" ", shortfalls) : "")}";
+        return RedirectToAction(nameof(Papers));
     }
 
     [HttpPost]

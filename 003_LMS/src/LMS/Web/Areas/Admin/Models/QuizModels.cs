@@ -37,9 +37,9 @@ public sealed class TestMarksViewModel
     public ClassTest? Test { get; set; }
     public IEnumerable<SelectListItem> Classes { get; set; } = [];
     /// <summary>
-    /// Tuple fields are Id, SubjectId and Name.
+    /// Tuple fields are Id, ClassId and Name.
     /// </summary>
-    public List<(int Id, int SubjectId, string Name)> Subjects { get; set; } = [];
+    public List<(int Id, int ClassId, string Name)> Subjects { get; set; } = [];
     public List<MarksRow> Rows { get; set; } = [];
     public List<ClassTest> Recent { get; set; } = [];
 }
@@ -52,7 +52,7 @@ public sealed class TestResultsViewModel
     public DateOnly? From { get; set; }
     public DateOnly? To { get; set; }
     public IEnumerable<SelectListItem> Classes { get; set; } = [];
-    public List<(int Id, int SubjectId, string Name)> Subjects { get; set; } = [];
+    public List<(int Id, int ClassId, string Name)> Subjects { get; set; } = [];
     public List<ClassTest> Tests { get; set; } = [];
     /// <summary>
     /// Cells are keyed by test id, and Percent is carried next to them per student row.
