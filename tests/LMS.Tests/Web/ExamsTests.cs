@@ -36,7 +36,7 @@ public static class SchoolWork
 
     /// <summary>The table row of the page that holds the text.</summary>
     public static string Row(string html, string text) =>
-        Regex.Matches(html, @"<tr>.*?</tr>", RegexOptions.Singleline).Select(m => m.Value).Single(r => r.Contains(text));
+        Regex.Matches(html, @"<tr[\s>].*?</tr>", RegexOptions.Singleline).Select(m => m.Value).Single(r => r.Contains(text));
 
     public static string Cells(string row) =>
         string.Join("|", Regex.Matches(row, @"<td[^>]*>(.*?)</td>", RegexOptions.Singleline).Select(m => Regex.Replace(m.Groups[1].Value, "<[^>]+>", "").Trim()));
