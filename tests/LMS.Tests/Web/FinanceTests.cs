@@ -173,7 +173,7 @@ public sealed class FinanceTests(WebApp web)
         var html = await Follow(c, await WebApp.PostAsync(c, "/Admin/Accounts/SaveHead", new() { ["Input.Id"] = id.ToString(), ["Input.Name"] = "I9 Van", ["Input.Type"] = "Income" }));
         Assert.Contains("Head &quot;I9 Van&quot; saved.", html);
 
-        var system = await Query(db => db.AccountHeads.IgnoreQueryFilters().Where(h => h.Name == "Student Fees").Select(h => h.Id).FirstAsync());
+        var system = await Query(db => db.AccountHeads.IgnoreQueryFilters().Where(h => h.SchoolId == web.SchoolId && h.Name == "Student Fees").Select(h => h.Id).FirstAsync());
         html = await Follow(c, await WebApp.PostAsync(c, $"/Admin/Accounts/DeleteHead/{system}", []));
         Assert.Contains("Built-in heads cannot be deleted.", html);
 
@@ -188,7 +188,7 @@ public sealed class FinanceTests(WebApp web)
         Assert.Equal("/Admin/Accounts/Statement", (await c.GetAsync("/Admin/Accounts")).Headers.Location!.OriginalString);
         Assert.Contains("Add Income", await Page(c, "/Admin/Accounts/Income"));
         Assert.Contains("Add Expense", await Page(c, "/Admin/Accounts/Expense"));
-        var heads = await Query(db => db.AccountHeads.IgnoreQueryFilters().Where(h => h.Name == "Other Income" || h.Name == "Rent").ToDictionaryAsync(h => h.Name, h => h.Id));
+        var heads = await Query(db => db.AccountHeads.IgnoreQueryFilters().Where(h => h.SchoolId == web.SchoolId && (h.Name == "Other Income" || h.Name == "Rent")).ToDictionaryAsync(h => h.Name, h => h.Id));
 
         Task<HttpResponseMessage> Add(string type, string head, string date, string amount) =>
             WebApp.PostAsync(c, "/Admin/Accounts/AddEntry", new()
