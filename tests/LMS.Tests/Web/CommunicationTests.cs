@@ -106,6 +106,7 @@ public sealed class CommunicationTests(WebApp web)
             Assert.Contains("fee of 1,500 for I13 Sana (I13 SMS Class)", Assert.Single(SmsTo("for I13 Sana (I13 SMS Class)")).Message);
             var log = await c.GetStringAsync("/Admin/Sms/Log?q=I13 Sana");
             Assert.Contains("FeeReminder", log);
+            Assert.Contains("<td>Http</td>", log);
             Assert.Contains("I13 notice for I13 Sana", log);
 
             await Gateway(c, "SmsGate", new Uri(stub, "/smsgate").ToString());

@@ -158,12 +158,13 @@ public sealed class SmsBroadcaster
                 ToName = r.Name,
                 Body = body,
                 Purpose = purpose,
-                Provider = _sender.ProviderName,
             };
 
             // The row's outcome fields come from this result, so the row is only added once the
             // gateway has answered.
             var result = await _sender.SendAsync(r.Number, body, ct);
+            // The configured sender knows its provider only once it has sent.
+            row.Provider = _sender.ProviderName;
             row.Status = result.Succeeded ? SmsStatus.Sent : SmsStatus.Failed;
             row.ProviderMessageId = result.ProviderMessageId;
             row.Error = result.Error;

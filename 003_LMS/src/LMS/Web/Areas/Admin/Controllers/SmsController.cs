@@ -161,7 +161,7 @@ public class SmsController : Controller
         return new SendSmsViewModel
         {
             Input = input,
-            Provider = _sms.ProviderName,
+            Provider = _sms is ConfiguredSmsSender configured ? (await configured.ResolveAsync(ct)).ProviderName : _sms.ProviderName,
             IsOffice = await OfficeOnly(ct),
             Classes = await _teacherScope.ClassOptions(ct),
             Templates = await _db.SmsTemplates.AsNoTracking().OrderBy(t => t.Name).ToListAsync(ct),
