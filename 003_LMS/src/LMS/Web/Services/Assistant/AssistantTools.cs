@@ -131,7 +131,7 @@ public sealed partial class AssistantTools
         return new { shown = true };
     }
 
-    private async Task<object> DraftSmsAsync(string audience, string message, int? classId, CancellationToken ct)
+    private async Task<object> DraftSmsAsync(string audience, string message, int? classId = null, CancellationToken ct = default)
     {
         audience = audience?.Trim().ToLowerInvariant() switch { "class" => "class", "staff" => "staff", _ => "all" };
         if (audience == "class" && classId is null) return new { error = "A class message needs the classId." };
@@ -140,7 +140,7 @@ public sealed partial class AssistantTools
         return await DraftAsync(AssistantSmsAction.SmsKind, audience, audience == "class" ? classId : null, message, recipients, ct);
     }
 
-    private async Task<object> DraftFeeRemindersAsync(int? classId, string? message, CancellationToken ct)
+    private async Task<object> DraftFeeRemindersAsync(int? classId = null, string? message = null, CancellationToken ct = default)
     {
         message = string.IsNullOrWhiteSpace(message) ? await broadcaster.FeeReminderTemplateAsync(ct) : message;
         if (string.IsNullOrWhiteSpace(message)) return new { error = "There is no Fee Reminder template; give the message text." };
