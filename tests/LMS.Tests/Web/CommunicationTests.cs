@@ -210,15 +210,13 @@ public sealed class CommunicationTests(WebApp web)
 
         var stub = await Stub.Value;
         Environment.SetEnvironmentVariable("ANTHROPIC_BASE_URL", stub.ToString().TrimEnd('/'));
+        await web.CreateLoginAsync("i13.clerk", "Clerk12345", UserType.Employee, "Teacher");
         using (var scope = web.App.Services.CreateScope())
         {
-            var roles = scope.ServiceProvider.GetRequiredService<RoleManager<ApplicationRole>>();
-            var role = new ApplicationRole("I13 Assistant Only");
-            await roles.CreateAsync(role);
-            foreach (var p in new[] { "AiAssistant.View", "AllClasses.View", "Classes.View" })
-                await roles.AddClaimAsync(role, new Claim("permission", p));
+            var users = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
+            await users.AddClaimsAsync((await users.FindByNameAsync("i13.clerk"))!,
+                new[] { "AiAssistant.View", "AllClasses.View", "Classes.View" }.Select(p => new Claim("permission", p)));
         }
-        await web.CreateLoginAsync("i13.clerk", "Clerk12345", UserType.Employee, "I13 Assistant Only");
         var clerk = await web.SignedInAsync("i13.clerk", "Clerk12345");
         await WebApp.PostAsync(c, "/Admin/Assistant/Settings", new() { ["Provider"] = "Anthropic", ["ApiKey"] = "i13-key" });
         try
