@@ -106,7 +106,7 @@ public sealed class WebApp : IAsyncLifetime
     public static async Task<int> CreateClassAsync(HttpClient c, string name, decimal monthlyFee = 0)
     {
         var r = await PostAsync(c, "/Admin/Classes/Save", new() { ["Name"] = name, ["MonthlyFee"] = monthlyFee.ToString(System.Globalization.CultureInfo.InvariantCulture) });
-        return int.Parse(Regex.Match(r.Headers.Location!.OriginalString, @"classId=(\d+)").Groups[1].Value);
+        return int.Parse(Regex.Match(r.Headers.Location!.OriginalString, @"(?:classId=|Edit/)(\d+)").Groups[1].Value);
     }
 
     /// <summary>Adds a student through Students/Save and returns its id.</summary>

@@ -87,7 +87,7 @@ public class ClassesController(IAppDbContext db, TeacherScope teacherScope) : Co
         TempData["Success"] = $"Class \"{entity.Name}\" saved.";
         // For a new class, go straight on to declare its subjects.
         return model.Id is null
-            ? RedirectToAction("Edit", "Subjects", new { classId = entity.Id })
+            ? RedirectToAction("Edit", "Subjects", new { id = entity.Id })
             : RedirectToAction(nameof(Index));
     }
 

@@ -167,12 +167,9 @@ public class RolesController : Controller
                 await _roleManager.AddClaimAsync(role, new System.Security.Claims.Claim("permission", value));
             }
 
-            // Everyone in the role gets a fresh security stamp, so their cookie
-            // picks up the new permissions on the next request.
-            foreach (var member in await _userManager.GetUsersInRoleAsync(role.Name!))
-            {
-                await _userManager.UpdateSecurityStampAsync(member);
-            }
+            // The cookie is rebuilt from the role claims on every request (the stamp check runs
+            // each time), so members pick up the new permissions on the next request. A fresh
+            // security stamp would sign them out instead.
         }
 
         TempData["Success"] = $"Role \"{role.Name}\" saved.";

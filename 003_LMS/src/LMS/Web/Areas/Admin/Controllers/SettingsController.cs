@@ -206,6 +206,8 @@ public class SettingsController : Controller
     {
         // Drop rows the user left blank.
         grades = grades.Where(g => !string.IsNullOrWhiteSpace(g.Grade)).ToList();
+        ModelState.Clear();
+        TryValidateModel(grades, nameof(GradingViewModel.Grades));
         // SortOrder here follows the order of the submitted rows and is used only for validation.
         // It is reassigned below before saving.
         var candidate = grades.Select((g, i) => new GradeScale

@@ -93,6 +93,8 @@ public class SubjectsController : Controller
         // Drop rows without a name before validating - a stray blank
         // row should not block saving the real subjects.
         model.Subjects = model.Subjects.Where(s => !string.IsNullOrWhiteSpace(s.Name)).ToList();
+        ModelState.Clear();
+        TryValidateModel(model);
 
         // Reject duplicate subject names within the class early, with a clear message.
         foreach (var dup in model.Subjects
