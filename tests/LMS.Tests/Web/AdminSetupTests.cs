@@ -1,7 +1,9 @@
 using System.Net;
 using System.Text.RegularExpressions;
 using LMS.Domain.Enums;
+using LMS.Domain.Identity;
 using LMS.Infrastructure.Persistence;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -180,31 +182,43 @@ public sealed class AdminSetupTests(WebApp web)
         await PostRawAsync(admin, "/Admin/Roles/Save", "Name=I7+Viewer&" + fields);
         var classId = await WebApp.CreateClassAsync(admin, "I7 Viewed Class");
         await web.CreateLoginAsync("i7viewer", "Viewer123", UserType.Employee, "I7 Viewer");
-        var c = await web.SignedInAsync("i7viewer", "Viewer123");
-
-        foreach (var page in new[] { "/Admin/Settings/Profile", "/Admin/Settings/Banks", "/Admin/Settings/Rules", "/Admin/Settings/Grading",
-                     "/Admin/Settings/Theme", "/Admin/Settings/Account", "/Admin/Roles", "/Admin/Classes", "/Admin/Subjects" })
+        try
         {
-            var html = await Html(c, page);
-            Assert.DoesNotContain("type=\"submit\"><i class=\"bi bi-check2", html);
-            Assert.DoesNotContain("/Delete", html);
-        }
-        var classes = await Html(c, "/Admin/Classes");
-        Assert.Contains("I7 Viewed Class", classes);
-        Assert.DoesNotContain("/Admin/Classes/Create", classes);
-        Assert.DoesNotContain("/Admin/Subjects/Edit", await Html(c, "/Admin/Subjects"));
+            var c = await web.SignedInAsync("i7viewer", "Viewer123");
 
-        foreach (var action in new[] { "/Admin/Classes/Save", $"/Admin/Classes/Delete/{classId}", $"/Admin/Subjects/Edit", "/Admin/Roles/Save", "/Admin/Settings/Rules" })
+            foreach (var page in new[] { "/Admin/Settings/Profile", "/Admin/Settings/Banks", "/Admin/Settings/Rules", "/Admin/Settings/Grading",
+                         "/Admin/Settings/Theme", "/Admin/Settings/Account", "/Admin/Roles", "/Admin/Classes", "/Admin/Subjects" })
+            {
+                var html = await Html(c, page);
+                Assert.DoesNotContain("type=\"submit\"><i class=\"bi bi-check2", html);
+                Assert.DoesNotContain("/Delete", html);
+            }
+            var classes = await Html(c, "/Admin/Classes");
+            Assert.Contains("I7 Viewed Class", classes);
+            Assert.DoesNotContain("/Admin/Classes/Create", classes);
+            Assert.DoesNotContain("/Admin/Subjects/Edit", await Html(c, "/Admin/Subjects"));
+
+            foreach (var action in new[] { "/Admin/Classes/Save", $"/Admin/Classes/Delete/{classId}", "/Admin/Subjects/Edit", "/Admin/Roles/Save", "/Admin/Settings/Rules" })
+            {
+                var r = await WebApp.PostAsync(c, action, new() { ["Name"] = "I7 Hacked", ["ClassId"] = classId.ToString() });
+                Assert.StartsWith("/Account/AccessDenied", r.Headers.Location!.PathAndQuery());
+            }
+            Assert.StartsWith("/Account/AccessDenied", (await c.GetAsync("/Admin/Settings/CloudSync")).Headers.Location!.PathAndQuery());
+
+            // The admin grants Classes.Manage: the viewer's next request has the New Class link.
+            var id = Read(db => db.Roles.Single(r => r.Name == "I7 Viewer").Id);
+            await PostRawAsync(admin, "/Admin/Roles/Save", $"Id={id}&Name=I7+Viewer&{fields}&Selected=Classes.Manage");
+            Assert.Contains("/Admin/Classes/Create", await Html(c, "/Admin/Classes"));
+        }
+        finally
         {
-            var r = await WebApp.PostAsync(c, action, new() { ["Name"] = "I7 Hacked", ["ClassId"] = classId.ToString() });
-            Assert.StartsWith("/Account/AccessDenied", r.Headers.Location!.PathAndQuery());
+            // Other tests count the roles: the login and its role go again.
+            using var scope = web.App.Services.CreateScope();
+            var users = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
+            await users.DeleteAsync((await users.FindByNameAsync("i7viewer"))!);
+            var roles = scope.ServiceProvider.GetRequiredService<RoleManager<ApplicationRole>>();
+            await roles.DeleteAsync((await roles.FindByNameAsync("I7 Viewer"))!);
         }
-        Assert.StartsWith("/Account/AccessDenied", (await c.GetAsync("/Admin/Settings/CloudSync")).Headers.Location!.PathAndQuery());
-
-        // The admin grants Classes.Manage: the viewer's next request has the New Class link.
-        var id = Read(db => db.Roles.Single(r => r.Name == "I7 Viewer").Id);
-        await PostRawAsync(admin, "/Admin/Roles/Save", $"Id={id}&Name=I7+Viewer&{fields}&Selected=Classes.Manage");
-        Assert.Contains("/Admin/Classes/Create", await Html(c, "/Admin/Classes"));
     }
 
     /// <summary>Posts a body with repeated keys (several Selected values) and the antiforgery token.</summary>
