@@ -230,6 +230,9 @@ public sealed class DataSnapshotService
         await using var tx = await conn.BeginTransactionAsync(ct);
         var imported = 0;
         var importedUserIds = new HashSet<string>(StringComparer.Ordinal);
+        // Roles are shared by all schools and keep each database's own keys, so the users' role
+        // links are matched to this database's roles by name.
+        var roleIds = await RoleMapAsync(snapshot, conn, tx, ct);
         try
         {
             // On SQL Server, constraints are disabled inside the transaction so that deletes and
@@ -283,6 +286,8 @@ public sealed class DataSnapshotService
                 var isUsers = t.Name.Equals(UsersTable, StringComparison.OrdinalIgnoreCase);
                 var isUserChild = UserChildTables.Contains(t.Name, StringComparer.OrdinalIgnoreCase);
                 var userIdCol = cols.FindIndex(c => c.Name.Equals("UserId", StringComparison.OrdinalIgnoreCase));
+                var isUserRoles = t.Name.Equals(TableOf(typeof(IdentityUserRole<string>)), StringComparison.OrdinalIgnoreCase);
+                var roleIdCol = cols.FindIndex(c => c.Name.Equals("RoleId", StringComparison.OrdinalIgnoreCase));
 
                 foreach (var row in data.Rows)
                 {
@@ -310,6 +315,12 @@ public sealed class DataSnapshotService
                     // earlier in this import. This depends on the users table coming before its
                     // child tables in FK order. Rows without a UserId column are always skipped.
                     if (isUserChild && (userIdCol < 0 || ps[userIdCol].Value is not string uid || !importedUserIds.Contains(uid))) continue;
+                    if (isUserRoles)
+                    {
+                        // A role this database doesn't have leaves the link out.
+                        if (ps[roleIdCol].Value is not string roleId || !roleIds.TryGetValue(roleId, out var localRoleId)) continue;
+                        ps[roleIdCol].Value = localRoleId;
+                    }
                     // The index of the "Id" column is reused here, so for the users table it
                     // records each inserted user's key. Only string keys are tracked.
                     if (isUsers && schoolIdOrdinal >= 0 && ps[schoolIdOrdinal].Value is string newUserId) importedUserIds.Add(newUserId);
@@ -327,6 +338,30 @@ public sealed class DataSnapshotService
         }
         catch { await tx.RollbackAsync(ct); throw; }
         finally { if (IsSqlite) await Exec(conn, null, "PRAGMA foreign_keys = ON;", ct); }
+    }
+
+    /// <summary>Maps the snapshot's role keys to this database's role keys with the same name.</summary>
+    private async Task<Dictionary<string, string>> RoleMapAsync(DataSnapshot snapshot, DbConnection conn, DbTransaction tx, CancellationToken ct)
+    {
+        var rolesTable = GlobalTables[0];
+        var local = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        await using (var cmd = conn.CreateCommand())
+        {
+            cmd.Transaction = tx;
+            cmd.CommandText = $"SELECT [Id], [Name] FROM {Q(rolesTable)}";
+            await using var reader = await cmd.ExecuteReaderAsync(ct);
+            while (await reader.ReadAsync(ct))
+                if (!reader.IsDBNull(1)) local[reader.GetString(1)] = reader.GetString(0);
+        }
+        var map = new Dictionary<string, string>(StringComparer.Ordinal);
+        var roles = snapshot.Tables.FirstOrDefault(x => x.Name.Equals(rolesTable, StringComparison.OrdinalIgnoreCase));
+        if (roles is null) return map;
+        var idCol = roles.Columns.FindIndex(c => c.Equals("Id", StringComparison.OrdinalIgnoreCase));
+        var nameCol = roles.Columns.FindIndex(c => c.Equals("Name", StringComparison.OrdinalIgnoreCase));
+        foreach (var row in roles.Rows)
+            if (row[nameCol]?.ToString() is { } name && local.TryGetValue(name, out var localId))
+                map[row[idCol]!.ToString()!] = localId;
+        return map;
     }
 
     private static async Task Exec(System.Data.Common.DbConnection conn, System.Data.Common.DbTransaction? tx, string sql, CancellationToken ct)
