@@ -2,7 +2,6 @@ using System.Net;
 using System.Text.RegularExpressions;
 using LMS.Domain.Enums;
 using LMS.Domain.Identity;
-using LMS.Infrastructure.Persistence;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -15,39 +14,20 @@ namespace LMS.Tests.Web;
 [Collection("web")]
 public sealed class AdminSetupTests(WebApp web)
 {
-    private T Read<T>(Func<AppDbContext, T> read)
-    {
-        using var scope = web.App.Services.CreateScope();
-        return read(scope.ServiceProvider.GetRequiredService<AppDbContext>());
-    }
-
-    private static async Task<string> Html(HttpClient c, string url)
-    {
-        var r = await c.GetAsync(url);
-        Assert.True(r.StatusCode == HttpStatusCode.OK, $"{url}: {r.StatusCode} {r.Headers.Location}");
-        return WebUtility.HtmlDecode(await r.Content.ReadAsStringAsync());
-    }
-
     [Fact]
     public async Task Profile_saves_with_a_logo_that_the_layout_shows_at_once()
     {
         var c = await web.SignedInAsync();
         Assert.Equal("/Admin/Settings/Profile", (await c.GetAsync("/Admin/Settings")).Headers.Location!.PathAndQuery());
-        var page = await (await c.GetAsync("/Admin/Settings/Profile")).Content.ReadAsStringAsync();
-        var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         // Everything but the tagline and logo is posted back as it stands.
-        var school = Read(db => db.Schools.IgnoreQueryFilters().Single(s => s.Id == web.SchoolId));
-        var form = new MultipartFormDataContent
-        {
-            { new StringContent(token), "__RequestVerificationToken" }, { new StringContent("I7 Learning first"), "Tagline" },
-            { new ByteArrayContent([137, 80, 78, 71]), "Logo", "logo.png" },
-        };
+        var school = web.Query(db => db.Schools.IgnoreQueryFilters().Single(s => s.Id == web.SchoolId));
+        var form = new Dictionary<string, string> { ["Tagline"] = "I7 Learning first" };
         foreach (var (key, value) in new[] { ("Name", school.Name), ("Phone", school.Phone), ("Website", school.Website),
                      ("Address", school.Address), ("Country", school.Country), ("RegistrationPrefix", school.RegistrationPrefix) })
-            if (value != null) form.Add(new StringContent(value), key);
-        Assert.Equal(HttpStatusCode.Redirect, (await c.PostAsync("/Admin/Settings/Profile", form)).StatusCode);
+            if (value != null) form[key] = value;
+        Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostFileAsync(c, "/Admin/Settings/Profile", form, "Logo", "logo.png", [137, 80, 78, 71])).StatusCode);
 
-        var html = await Html(c, "/Admin/Settings/Profile");
+        var html = await WebApp.DecodedPageAsync(c, "/Admin/Settings/Profile");
         Assert.Contains("I7 Learning first", html);
         var logo = Regex.Match(html, "<img src=\"(/uploads/[^\"]+)\" alt=\"\" height=\"32\"").Groups[1].Value;
         Assert.NotEmpty(logo);
@@ -63,12 +43,12 @@ public sealed class AdminSetupTests(WebApp web)
 
         Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/Settings/AddBank",
             new() { ["Input.Name"] = "I7 Bank", ["Input.AccountNumber"] = "I7-0001" })).StatusCode);
-        Assert.Contains("I7-0001", await Html(c, "/Admin/Settings/Banks"));
-        Assert.DoesNotContain("I7 No Account Bank", await Html(c, "/Admin/Settings/Banks"));
+        Assert.Contains("I7-0001", await WebApp.DecodedPageAsync(c, "/Admin/Settings/Banks"));
+        Assert.DoesNotContain("I7 No Account Bank", await WebApp.DecodedPageAsync(c, "/Admin/Settings/Banks"));
 
-        var id = Read(db => db.Banks.IgnoreQueryFilters().Single(b => b.AccountNumber == "I7-0001" && !b.IsDeleted).Id);
+        var id = web.Query(db => db.Banks.IgnoreQueryFilters().Single(b => b.AccountNumber == "I7-0001" && !b.IsDeleted).Id);
         await WebApp.PostAsync(c, $"/Admin/Settings/DeleteBank/{id}", new());
-        Assert.DoesNotContain("I7-0001", await Html(c, "/Admin/Settings/Banks"));
+        Assert.DoesNotContain("I7-0001", await WebApp.DecodedPageAsync(c, "/Admin/Settings/Banks"));
     }
 
     [Fact]
@@ -76,7 +56,7 @@ public sealed class AdminSetupTests(WebApp web)
     {
         var c = await web.SignedInAsync();
         await WebApp.PostAsync(c, "/Admin/Settings/Rules", new() { ["StudentRules"] = "I7 Be on time.", ["EmployeeRules"] = "I7 Sign the register." });
-        var html = await Html(c, "/Admin/Settings/Rules");
+        var html = await WebApp.DecodedPageAsync(c, "/Admin/Settings/Rules");
         Assert.Contains("I7 Be on time.", html);
         Assert.Contains("I7 Sign the register.", html);
     }
@@ -85,7 +65,7 @@ public sealed class AdminSetupTests(WebApp web)
     public async Task Grading_saves_the_scale_highest_first_and_the_fail_criteria_and_refuses_overlaps()
     {
         var c = await web.SignedInAsync();
-        var scale = Read(db => db.GradeScales.IgnoreQueryFilters().Where(g => g.SchoolId == web.SchoolId && !g.IsDeleted).ToList()).OrderBy(g => g.PercentFrom).ToList();
+        var scale = web.Query(db => db.GradeScales.IgnoreQueryFilters().Where(g => g.SchoolId == web.SchoolId && !g.IsDeleted).ToList()).OrderBy(g => g.PercentFrom).ToList();
         Assert.NotEmpty(scale);
         // The same bands, lowest first, plus a row left blank: saved highest first, the blank row dropped.
         var fields = new Dictionary<string, string>();
@@ -98,7 +78,7 @@ public sealed class AdminSetupTests(WebApp web)
         }
         fields[$"Grades[{scale.Count}].Grade"] = "";
         Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/Settings/SaveGrades", fields)).StatusCode);
-        var saved = Read(db => db.GradeScales.IgnoreQueryFilters().Where(g => g.SchoolId == web.SchoolId && !g.IsDeleted).OrderBy(g => g.SortOrder).Select(g => g.Grade).ToList());
+        var saved = web.Query(db => db.GradeScales.IgnoreQueryFilters().Where(g => g.SchoolId == web.SchoolId && !g.IsDeleted).OrderBy(g => g.SortOrder).Select(g => g.Grade).ToList());
         Assert.Equal(scale.OrderByDescending(g => g.PercentFrom).Select(g => g.Grade), saved);
 
         var overlap = await WebApp.PostAsync(c, "/Admin/Settings/SaveGrades", new()
@@ -108,12 +88,12 @@ public sealed class AdminSetupTests(WebApp web)
         });
         Assert.Contains("Grades I7B and I7A overlap.", WebUtility.HtmlDecode(await overlap.Content.ReadAsStringAsync()));
 
-        var before = Read(db => db.FailCriteria.IgnoreQueryFilters().FirstOrDefault(f => f.SchoolId == web.SchoolId && !f.IsDeleted)) ?? new();
+        var before = web.Query(db => db.FailCriteria.IgnoreQueryFilters().FirstOrDefault(f => f.SchoolId == web.SchoolId && !f.IsDeleted)) ?? new();
         var fail = (string overall, string max) => new Dictionary<string, string>
             { ["Fail.OverallPassPercent"] = overall, ["Fail.SubjectPassPercent"] = "33", ["Fail.MaxFailedSubjects"] = max };
         Assert.Contains("must be between 0 and 100", await (await WebApp.PostAsync(c, "/Admin/Settings/SaveFailCriteria", fail("150", "1"))).Content.ReadAsStringAsync());
         await WebApp.PostAsync(c, "/Admin/Settings/SaveFailCriteria", fail("40", "7"));
-        Assert.Equal(7, Read(db => db.FailCriteria.IgnoreQueryFilters().Single(f => f.SchoolId == web.SchoolId && !f.IsDeleted).MaxFailedSubjects));
+        Assert.Equal(7, web.Query(db => db.FailCriteria.IgnoreQueryFilters().Single(f => f.SchoolId == web.SchoolId && !f.IsDeleted).MaxFailedSubjects));
         await WebApp.PostAsync(c, "/Admin/Settings/SaveFailCriteria", new()
         {
             ["Fail.OverallPassPercent"] = before.OverallPassPercent.ToString(System.Globalization.CultureInfo.InvariantCulture),
@@ -130,24 +110,24 @@ public sealed class AdminSetupTests(WebApp web)
         {
             ["LanguageCode"] = "ur", ["IsRtl"] = "true", ["NavbarTheme"] = "Light", ["HeaderColor"] = "#b91c1c", ["AccentColor"] = "#123456",
         })).StatusCode);
-        var rtl = await Html(c, "/Admin/Settings/Theme");
+        var rtl = await WebApp.DecodedPageAsync(c, "/Admin/Settings/Theme");
         Assert.Contains("<html lang=\"ur\" dir=\"rtl\">", rtl);
         Assert.Contains("--lms-accent: #123456", rtl);
 
         await WebApp.PostAsync(c, "/Admin/Settings/ResetTheme", new());
-        Assert.Contains("dir=\"ltr\"", await Html(c, "/Admin/Settings/Theme"));
+        Assert.Contains("dir=\"ltr\"", await WebApp.DecodedPageAsync(c, "/Admin/Settings/Theme"));
     }
 
     [Fact]
     public async Task Account_settings_save_a_time_zone_and_currency_and_refuse_an_unknown_currency()
     {
         var c = await web.SignedInAsync();
-        var before = Read(db => db.SchoolSettings.IgnoreQueryFilters().Single(s => s.SchoolId == web.SchoolId && !s.IsDeleted));
+        var before = web.Query(db => db.SchoolSettings.IgnoreQueryFilters().Single(s => s.SchoolId == web.SchoolId && !s.IsDeleted));
         var bad = await WebApp.PostAsync(c, "/Admin/Settings/Account", new() { ["TimeZoneId"] = "UTC", ["CurrencyCode"] = "ZZZ", ["CurrencySymbol"] = "Z" });
         Assert.Contains("Choose a currency from the list.", await bad.Content.ReadAsStringAsync());
 
         await WebApp.PostAsync(c, "/Admin/Settings/Account", new() { ["TimeZoneId"] = "UTC", ["CurrencyCode"] = "EUR", ["CurrencySymbol"] = "I7€" });
-        Assert.Contains("value=\"I7€\"", await Html(c, "/Admin/Settings/Account"));
+        Assert.Contains("value=\"I7€\"", await WebApp.DecodedPageAsync(c, "/Admin/Settings/Account"));
         await WebApp.PostAsync(c, "/Admin/Settings/Account", new()
             { ["TimeZoneId"] = before.TimeZoneId, ["CurrencyCode"] = before.CurrencyCode, ["CurrencySymbol"] = before.CurrencySymbol });
     }
@@ -158,19 +138,19 @@ public sealed class AdminSetupTests(WebApp web)
         var c = await web.SignedInAsync();
         var role = new Dictionary<string, string> { ["Name"] = "I7 Clerk", ["Description"] = "Front desk" };
         Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/Roles/Save", new(role) { ["Selected"] = "Fees.Manage" })).StatusCode);
-        var id = Read(db => db.Roles.Single(r => r.Name == "I7 Clerk").Id);
+        var id = web.Query(db => db.Roles.Single(r => r.Name == "I7 Clerk").Id);
         // Manage brings its View along.
-        var edit = await Html(c, $"/Admin/Roles/Edit/{id}");
+        var edit = await WebApp.DecodedPageAsync(c, $"/Admin/Roles/Edit/{id}");
         Assert.Contains("value=\"Fees.View\" checked=\"checked\"", edit);
 
         Assert.Contains("A role with this name already exists.", await (await WebApp.PostAsync(c, "/Admin/Roles/Save", role)).Content.ReadAsStringAsync());
 
-        var teacher = Read(db => db.Roles.Single(r => r.Name == "Teacher").Id);
+        var teacher = web.Query(db => db.Roles.Single(r => r.Name == "Teacher").Id);
         await WebApp.PostAsync(c, $"/Admin/Roles/Delete/{teacher}", new());
-        Assert.Contains("Built-in roles cannot be deleted.", await Html(c, "/Admin/Roles"));
+        Assert.Contains("Built-in roles cannot be deleted.", await WebApp.DecodedPageAsync(c, "/Admin/Roles"));
 
         await WebApp.PostAsync(c, $"/Admin/Roles/Delete/{id}", new());
-        Assert.False(Read(db => db.Roles.Any(r => r.Name == "I7 Clerk")));
+        Assert.False(web.Query(db => db.Roles.Any(r => r.Name == "I7 Clerk")));
     }
 
     [Fact]
@@ -189,14 +169,14 @@ public sealed class AdminSetupTests(WebApp web)
             foreach (var page in new[] { "/Admin/Settings/Profile", "/Admin/Settings/Banks", "/Admin/Settings/Rules", "/Admin/Settings/Grading",
                          "/Admin/Settings/Theme", "/Admin/Settings/Account", "/Admin/Roles", "/Admin/Classes", "/Admin/Subjects" })
             {
-                var html = await Html(c, page);
+                var html = await WebApp.DecodedPageAsync(c, page);
                 Assert.DoesNotContain("type=\"submit\"><i class=\"bi bi-check2", html);
                 Assert.DoesNotContain("/Delete", html);
             }
-            var classes = await Html(c, "/Admin/Classes");
+            var classes = await WebApp.DecodedPageAsync(c, "/Admin/Classes");
             Assert.Contains("I7 Viewed Class", classes);
             Assert.DoesNotContain("/Admin/Classes/Create", classes);
-            Assert.DoesNotContain("/Admin/Subjects/Edit", await Html(c, "/Admin/Subjects"));
+            Assert.DoesNotContain("/Admin/Subjects/Edit", await WebApp.DecodedPageAsync(c, "/Admin/Subjects"));
 
             foreach (var action in new[] { "/Admin/Classes/Save", $"/Admin/Classes/Delete/{classId}", "/Admin/Subjects/Edit", "/Admin/Roles/Save", "/Admin/Settings/Rules" })
             {
@@ -206,9 +186,9 @@ public sealed class AdminSetupTests(WebApp web)
             Assert.StartsWith("/Account/AccessDenied", (await c.GetAsync("/Admin/Settings/CloudSync")).Headers.Location!.PathAndQuery());
 
             // The admin grants Classes.Manage: the viewer's next request has the New Class link.
-            var id = Read(db => db.Roles.Single(r => r.Name == "I7 Viewer").Id);
+            var id = web.Query(db => db.Roles.Single(r => r.Name == "I7 Viewer").Id);
             await PostRawAsync(admin, "/Admin/Roles/Save", $"Id={id}&Name=I7+Viewer&{fields}&Selected=Classes.Manage");
-            Assert.Contains("/Admin/Classes/Create", await Html(c, "/Admin/Classes"));
+            Assert.Contains("/Admin/Classes/Create", await WebApp.DecodedPageAsync(c, "/Admin/Classes"));
         }
         finally
         {
@@ -224,9 +204,7 @@ public sealed class AdminSetupTests(WebApp web)
     /// <summary>Posts a body with repeated keys (several Selected values) and the antiforgery token.</summary>
     private static async Task PostRawAsync(HttpClient c, string action, string body)
     {
-        var html = await (await c.GetAsync("/Account/ChangePassword")).Content.ReadAsStringAsync();
-        var token = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        var r = await c.PostAsync(action, new StringContent($"{body}&__RequestVerificationToken={Uri.EscapeDataString(token)}",
+        var r = await c.PostAsync(action, new StringContent($"{body}&__RequestVerificationToken={Uri.EscapeDataString(await WebApp.TokenAsync(c))}",
             System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"));
         Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
     }
@@ -238,23 +216,23 @@ public sealed class AdminSetupTests(WebApp web)
         var r = await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Name"] = "I7 Grade 1", ["MonthlyFee"] = "1500" });
         // A new class goes straight on to its subjects.
         Assert.Matches(@"^/Admin/Subjects/Edit/\d+$", r.Headers.Location!.PathAndQuery());
-        Assert.Contains("Subjects of I7 Grade 1", await Html(c, r.Headers.Location!.PathAndQuery()));
+        Assert.Contains("Subjects of I7 Grade 1", await WebApp.DecodedPageAsync(c, r.Headers.Location!.PathAndQuery()));
         var id = int.Parse(r.Headers.Location!.OriginalString.Split('/').Last());
 
         Assert.Contains("The Class name field is required.", await (await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Name"] = "" })).Content.ReadAsStringAsync());
         Assert.Contains("A class with this name already exists.", await (await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Name"] = " I7 Grade 1 " })).Content.ReadAsStringAsync());
 
-        Assert.Contains("value=\"I7 Grade 1\"", await Html(c, $"/Admin/Classes/Edit/{id}"));
+        Assert.Contains("value=\"I7 Grade 1\"", await WebApp.DecodedPageAsync(c, $"/Admin/Classes/Edit/{id}"));
         await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Id"] = id.ToString(), ["Name"] = "I7 Grade One", ["MonthlyFee"] = "1750" });
-        Assert.Contains("I7 Grade One", await Html(c, "/Admin/Classes"));
+        Assert.Contains("I7 Grade One", await WebApp.DecodedPageAsync(c, "/Admin/Classes"));
 
         var full = await WebApp.CreateClassAsync(c, "I7 Full Class");
         await WebApp.CreateStudentAsync(c, full, "I7 Pupil", "I7-S-1");
         await WebApp.PostAsync(c, $"/Admin/Classes/Delete/{full}", new());
-        Assert.Contains("\"I7 Full Class\" has 1 student(s).", await Html(c, "/Admin/Classes"));
+        Assert.Contains("\"I7 Full Class\" has 1 student(s).", await WebApp.DecodedPageAsync(c, "/Admin/Classes"));
 
         await WebApp.PostAsync(c, $"/Admin/Classes/Delete/{id}", new());
-        Assert.True(Read(db => db.Classes.IgnoreQueryFilters().Single(x => x.Id == id).IsDeleted));
+        Assert.True(web.Query(db => db.Classes.IgnoreQueryFilters().Single(x => x.Id == id).IsDeleted));
     }
 
     [Fact]
@@ -273,7 +251,7 @@ public sealed class AdminSetupTests(WebApp web)
             }
             return WebApp.PostAsync(c, "/Admin/Subjects/Edit", f);
         };
-        List<(int Id, string Name, decimal TotalMarks)> Subjects() => Read(db => db.Subjects.IgnoreQueryFilters()
+        List<(int Id, string Name, decimal TotalMarks)> Subjects() => web.Query(db => db.Subjects.IgnoreQueryFilters()
             .Where(s => s.ClassId == classId && !s.IsDeleted).OrderBy(s => s.SortOrder).Select(s => new { s.Id, s.Name, s.TotalMarks }).ToList())
             .Select(s => (s.Id, s.Name, s.TotalMarks)).ToList();
 
@@ -290,7 +268,7 @@ public sealed class AdminSetupTests(WebApp web)
         var second = Subjects();
         Assert.Equal(new[] { "Maths", "Urdu", "Science" }, second.Select(s => s.Name));
         Assert.Equal((first[1].Id, 80m), (second[0].Id, second[0].TotalMarks));
-        Assert.Contains("Science", await Html(c, "/Admin/Subjects"));
+        Assert.Contains("Science", await WebApp.DecodedPageAsync(c, "/Admin/Subjects"));
 
         await save((second[2].Id, "Science", "60"));
         Assert.Equal(new[] { "Science" }, Subjects().Select(s => s.Name));

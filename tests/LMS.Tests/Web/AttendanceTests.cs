@@ -12,25 +12,6 @@ public sealed class AttendanceTests(WebApp web)
 {
     private static readonly string Day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
 
-    /// <summary>Adds an employee through Employees/Save and returns its id.</summary>
-    internal static async Task<int> CreateEmployeeAsync(HttpClient c, string name, string employeeNo, string? cardNo = null)
-    {
-        var r = await WebApp.PostAsync(c, "/Admin/Employees/Save", new()
-        {
-            ["Name"] = name, ["EmployeeNo"] = employeeNo, ["Designation"] = "Teacher", ["CardNo"] = cardNo ?? "",
-            ["JoiningDate"] = "2026-01-01", ["MonthlySalary"] = "0",
-        });
-        Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
-        return int.Parse(r.Headers.Location!.OriginalString.Split('/').Last());
-    }
-
-    /// <summary>Follows a redirect and returns the page it lands on (with its TempData message).</summary>
-    internal static async Task<string> FollowAsync(HttpClient c, HttpResponseMessage r)
-    {
-        Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
-        return await c.GetStringAsync(r.Headers.Location);
-    }
-
     private static async Task<string> DeviceKeyAsync(HttpClient c, string name)
     {
         var html = await c.GetStringAsync("/Admin/Attendance/Devices");
@@ -58,23 +39,23 @@ public sealed class AttendanceTests(WebApp web)
         foreach (var status in new[] { "Present", "Absent", "Leave", "Late", "HalfDay", "NotMarked" })
             Assert.Contains($"value=\"{status}\"", sheet);
 
-        var saved = await FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Attendance/Students", new()
+        var saved = await WebApp.PostAndFollowAsync(c, "/Admin/Attendance/Students", new()
         {
             ["date"] = Day, ["classId"] = cls.ToString(),
             ["marks[0].Id"] = ann.ToString(), ["marks[0].Status"] = "Absent", ["marks[0].Note"] = "I10 fever",
             ["marks[1].Id"] = bob.ToString(), ["marks[1].Status"] = "HalfDay",
-        }));
+        });
         Assert.Contains("Attendance saved for 2 student(s)", saved);
         Assert.Contains("Already marked", saved);
         Assert.Contains("value=\"I10 fever\"", saved);
         Assert.Contains("value=\"HalfDay\" checked", saved);
         Assert.Equal("/Admin/Attendance/Students", (await c.GetAsync("/Admin/Attendance")).Headers.Location!.OriginalString);
 
-        var future = await FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Attendance/Students", new()
+        var future = await WebApp.PostAndFollowAsync(c, "/Admin/Attendance/Students", new()
         {
             ["date"] = DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), ["classId"] = cls.ToString(),
             ["marks[0].Id"] = ann.ToString(), ["marks[0].Status"] = "Present",
-        }));
+        });
         Assert.Contains("cannot be marked for a future date", future);
     }
 
@@ -82,16 +63,16 @@ public sealed class AttendanceTests(WebApp web)
     public async Task Employees_sheet_keeps_the_time_in_of_those_present()
     {
         var c = await web.SignedInAsync();
-        var eve = await CreateEmployeeAsync(c, "I10 Eve Staff", "I10-ES1");
-        var fay = await CreateEmployeeAsync(c, "I10 Fay Staff", "I10-ES2");
+        var eve = await WebApp.CreateEmployeeAsync(c, "I10 Eve Staff", "I10-ES1");
+        var fay = await WebApp.CreateEmployeeAsync(c, "I10 Fay Staff", "I10-ES2");
         Assert.Contains("I10 Eve Staff", await c.GetStringAsync($"/Admin/Attendance/Employees?date={Day}"));
 
-        var saved = await FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Attendance/Employees", new()
+        var saved = await WebApp.PostAndFollowAsync(c, "/Admin/Attendance/Employees", new()
         {
             ["date"] = Day,
             ["marks[0].Id"] = eve.ToString(), ["marks[0].Status"] = "Present", ["marks[0].TimeIn"] = "07:45",
             ["marks[1].Id"] = fay.ToString(), ["marks[1].Status"] = "Leave", ["marks[1].TimeIn"] = "08:05",
-        }));
+        });
         Assert.Contains("Attendance saved for 2 employee(s)", saved);
         Assert.Contains("value=\"07:45\"", saved);
         Assert.DoesNotContain("value=\"08:05\"", saved);   // a time in is kept only for those present
@@ -128,9 +109,9 @@ public sealed class AttendanceTests(WebApp web)
         var c = await web.SignedInAsync();
         var cls = await WebApp.CreateClassAsync(c, "I10 Cards");
         var stu = await WebApp.CreateStudentAsync(c, cls, "I10 Cal Card", "I10-CD1");
-        var emp = await CreateEmployeeAsync(c, "I10 Cid Card", "I10-CE1");
+        var emp = await WebApp.CreateEmployeeAsync(c, "I10 Cid Card", "I10-CE1");
 
-        Assert.Contains("added", await FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Attendance/AddDevice", new() { ["name"] = "I10 Gate", ["location"] = "Front" })));
+        Assert.Contains("added", await WebApp.PostAndFollowAsync(c, "/Admin/Attendance/AddDevice", new() { ["name"] = "I10 Gate", ["location"] = "Front" }));
         var key = await DeviceKeyAsync(c, "I10 Gate");
         var id = Regex.Match(await c.GetStringAsync("/Admin/Attendance/Devices"), key + "(?s:.*?)/Admin/Attendance/ToggleDevice/(\\d+)").Groups[1].Value;
         Assert.Equal(HttpStatusCode.OK, (await ApiAsync(key, "ping")).StatusCode);
@@ -142,19 +123,15 @@ public sealed class AttendanceTests(WebApp web)
         Assert.Equal(HttpStatusCode.Unauthorized, (await ApiAsync(key, "ping")).StatusCode);
         Assert.DoesNotContain(key, await c.GetStringAsync("/Admin/Attendance/Devices"));
 
-        Assert.Contains("Card I10C-1 assigned", await FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Attendance/SetCard",
-            new() { ["kind"] = "student", ["id"] = stu.ToString(), ["cardNo"] = "I10C-1", ["q"] = "I10 C" })));
-        var taken = await FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Attendance/SetCard",
-            new() { ["kind"] = "employee", ["id"] = emp.ToString(), ["cardNo"] = "I10C-1", ["q"] = "I10 C" }));
+        Assert.Contains("Card I10C-1 assigned", await WebApp.PostAndFollowAsync(c, "/Admin/Attendance/SetCard",
+            new() { ["kind"] = "student", ["id"] = stu.ToString(), ["cardNo"] = "I10C-1", ["q"] = "I10 C" }));
+        var taken = await WebApp.PostAndFollowAsync(c, "/Admin/Attendance/SetCard",
+            new() { ["kind"] = "employee", ["id"] = emp.ToString(), ["cardNo"] = "I10C-1", ["q"] = "I10 C" });
         Assert.Contains("already assigned to someone else", taken);
         Assert.Contains("value=\"I10C-1\"", taken);   // the search lists the student with the card
 
-        using var form = new MultipartFormDataContent
-        {
-            { new StringContent(await TokenAsync(c)), "__RequestVerificationToken" },
-            { new StringContent($"code,time,direction\nI10C-1,{Day} 07:30,in\nI10-NOBODY,{Day} 07:31,in\n"), "file", "punches.csv" },
-        };
-        var imported = await FollowAsync(c, await c.PostAsync("/Admin/Attendance/ImportPunches", form));
+        var imported = await WebApp.FollowAsync(c, await WebApp.PostFileAsync(c, "/Admin/Attendance/ImportPunches", [], "file", "punches.csv",
+            System.Text.Encoding.UTF8.GetBytes($"code,time,direction\nI10C-1,{Day} 07:30,in\nI10-NOBODY,{Day} 07:31,in\n")));
         Assert.Contains("1 punch(es) applied, 1 line(s) skipped", imported);
     }
 
@@ -165,7 +142,7 @@ public sealed class AttendanceTests(WebApp web)
         await TimetableTests.SavePeriodsAsync(c);   // the late cut-off is the first period's start plus the grace
         var cls = await WebApp.CreateClassAsync(c, "I10 Api");
         await WebApp.CreateStudentAsync(c, cls, "I10 Ada Api", "I10-AP1");
-        await CreateEmployeeAsync(c, "I10 Abe Api", "I10-AE1", "I10C-API");
+        await WebApp.CreateEmployeeAsync(c, "I10 Abe Api", "I10-AE1", new() { ["CardNo"] = "I10C-API" });
         await WebApp.PostAsync(c, "/Admin/Attendance/AddDevice", new() { ["name"] = "I10 Clock" });
         var key = await DeviceKeyAsync(c, "I10 Clock");
 
@@ -197,7 +174,7 @@ public sealed class AttendanceTests(WebApp web)
         var c = await web.SignedInAsync();
         var cls = await WebApp.CreateClassAsync(c, "I10 Report");
         var ray = await WebApp.CreateStudentAsync(c, cls, "I10 Ray Report", "I10-RP1");
-        var emp = await CreateEmployeeAsync(c, "I10 Rex Report", "I10-RE1");
+        var emp = await WebApp.CreateEmployeeAsync(c, "I10 Rex Report", "I10-RE1");
         await WebApp.PostAsync(c, "/Admin/Attendance/Students", new()
             { ["date"] = Day, ["classId"] = cls.ToString(), ["marks[0].Id"] = ray.ToString(), ["marks[0].Status"] = "Absent" });
         await WebApp.PostAsync(c, "/Admin/Attendance/Employees", new()
@@ -213,7 +190,4 @@ public sealed class AttendanceTests(WebApp web)
         var staff = await c.GetStringAsync($"/Admin/Attendance/EmployeeReport?q=I10 Rex&to={Day}");
         Assert.Matches("I10 Rex Report(?s:.*?)>T<", staff);
     }
-
-    internal static async Task<string> TokenAsync(HttpClient c) =>
-        Regex.Match(await c.GetStringAsync("/Account/ChangePassword"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
 }

@@ -1,8 +1,6 @@
 using System.Net;
 using System.Text.RegularExpressions;
-using LMS.Infrastructure.Persistence;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace LMS.Tests.Web;
@@ -22,17 +20,12 @@ public sealed class BehaviourTests(WebApp web)
         Assert.Equal($"/Admin/Behaviour/Rate?examId={examId}&classId={classId}&domain=Psychomotor", (await c.GetAsync($"/Admin/Behaviour/RateSkills?examId={examId}&classId={classId}")).Headers.Location!.OriginalString);
 
         // The traits form posts back every row it shows; a named blank row adds a trait.
-        var fields = TraitFields(await SchoolWork.PageAsync(c, "/Admin/Behaviour/Traits"));
+        var fields = TraitFields(await WebApp.DecodedPageAsync(c, "/Admin/Behaviour/Traits"));
         var blank = fields.First(f => f.Key.StartsWith("Affective") && f.Key.EndsWith(".Name") && f.Value == "").Key;
         fields[blank] = "I11 Kindness";
         await WebApp.PostAsync(c, "/Admin/Behaviour/Traits", fields);
-        int kindness, punctuality;
-        using (var scope = web.App.Services.CreateScope())
-        {
-            var traits = scope.ServiceProvider.GetRequiredService<AppDbContext>().Traits.IgnoreQueryFilters().Where(t => t.SchoolId == web.SchoolId);
-            kindness = await traits.Where(t => t.Name == "I11 Kindness").Select(t => t.Id).SingleAsync();
-            punctuality = await traits.Where(t => t.Name == "Punctuality").Select(t => t.Id).SingleAsync();
-        }
+        Task<int> Trait(string name) => web.QueryAsync(db => db.Traits.IgnoreQueryFilters().Where(t => t.SchoolId == web.SchoolId && t.Name == name).Select(t => t.Id).SingleAsync());
+        int kindness = await Trait("I11 Kindness"), punctuality = await Trait("Punctuality");
 
         // Fay 3 and 4 average 3.5 (Very good); Gus's 9 is out of scale and stays unrated.
         await WebApp.PostAsync(c, "/Admin/Behaviour/Rate", new()
@@ -43,22 +36,22 @@ public sealed class BehaviourTests(WebApp web)
             ["cells[2].StudentId"] = gus.ToString(), ["cells[2].TraitId"] = punctuality.ToString(), ["cells[2].Score"] = "5",
             ["cells[3].StudentId"] = gus.ToString(), ["cells[3].TraitId"] = kindness.ToString(), ["cells[3].Score"] = "9",
         });
-        var rate = await SchoolWork.PageAsync(c, $"/Admin/Behaviour/Rate?examId={examId}&classId={classId}");
+        var rate = await WebApp.DecodedPageAsync(c, $"/Admin/Behaviour/Rate?examId={examId}&classId={classId}");
         Assert.Contains("3 rating(s) saved.", rate);
         Assert.Contains("I11 Kindness", rate);
         Assert.Contains("<option value=\"4\" selected=\"selected\">", SchoolWork.Row(rate, "I11 Fay"));
 
-        var report = await SchoolWork.PageAsync(c, $"/Admin/Behaviour/Report?examId={examId}&classId={classId}&domain=Affective");
+        var report = await WebApp.DecodedPageAsync(c, $"/Admin/Behaviour/Report?examId={examId}&classId={classId}&domain=Affective");
         Assert.Equal("I11 Fay I11B01|3|4|3.5|Very good", SchoolWork.Cells(SchoolWork.Row(report, "I11 Fay")));
         Assert.Equal("I11 Gus I11B02|5||5.0|Excellent", SchoolWork.Cells(SchoolWork.Row(report, "I11 Gus")));
         Assert.Equal("Class average|4.0|4.0|", SchoolWork.Cells(SchoolWork.Row(report, "Class average")));
 
         // Removing rated Kindness only hides it; the rating page then leaves it out.
-        fields = TraitFields(await SchoolWork.PageAsync(c, "/Admin/Behaviour/Traits"));
+        fields = TraitFields(await WebApp.DecodedPageAsync(c, "/Admin/Behaviour/Traits"));
         fields[fields.Single(f => f.Value == "I11 Kindness").Key] = "";
         await WebApp.PostAsync(c, "/Admin/Behaviour/Traits", fields);
-        Assert.DoesNotContain("I11 Kindness", await SchoolWork.PageAsync(c, $"/Admin/Behaviour/Rate?examId={examId}&classId={classId}"));
-        Assert.Contains("I11 Kindness", await SchoolWork.PageAsync(c, $"/Admin/Behaviour/Report?examId={examId}&classId={classId}"));
+        Assert.DoesNotContain("I11 Kindness", await WebApp.DecodedPageAsync(c, $"/Admin/Behaviour/Rate?examId={examId}&classId={classId}"));
+        Assert.Contains("I11 Kindness", await WebApp.DecodedPageAsync(c, $"/Admin/Behaviour/Report?examId={examId}&classId={classId}"));
     }
 
     [Fact]
@@ -73,14 +66,14 @@ public sealed class BehaviourTests(WebApp web)
         note["Input.StudentRegNo"] = "I11 N01";
         var added = await WebApp.PostAsync(c, "/Admin/Behaviour/AddObservation", note);
         Assert.Equal("/Admin/Behaviour/Observations?q=I11N01", added.Headers.Location!.OriginalString);
-        var list = await SchoolWork.PageAsync(c, "/Admin/Behaviour/Observations?q=I11N01");
+        var list = await WebApp.DecodedPageAsync(c, "/Admin/Behaviour/Observations?q=I11N01");
         Assert.Contains("Observation recorded for I11 Hal.", list);
         var row = SchoolWork.Row(list, "I11 helped a classmate");
         Assert.Contains("Positive", row);
 
         var id = Regex.Match(row, @"DeleteObservation/(\d+)").Groups[1].Value;
         await WebApp.PostAsync(c, $"/Admin/Behaviour/DeleteObservation/{id}", []);
-        Assert.DoesNotContain("I11 helped a classmate", await SchoolWork.PageAsync(c, "/Admin/Behaviour/Observations?q=I11N01"));
+        Assert.DoesNotContain("I11 helped a classmate", await WebApp.DecodedPageAsync(c, "/Admin/Behaviour/Observations?q=I11N01"));
         Assert.Equal(HttpStatusCode.NotFound, (await WebApp.PostAsync(c, $"/Admin/Behaviour/DeleteObservation/{id}", [])).StatusCode);
     }
 

@@ -16,16 +16,16 @@ public sealed class CertificatesTests(WebApp web)
 
         var template = new Dictionary<string, string> { ["Input.Name"] = "I11 Chess Award", ["Input.Title"] = "Award for {Name}", ["Input.RecipientType"] = "Student", ["Input.Body"] = "{Name} ({RegNo}), child of {FatherName}, {Class}, won {Achievement} at {School} on {Date}. {Unknown}" };
         await WebApp.PostAsync(c, "/Admin/Certificates/SaveTemplate", template);
-        var templates = await SchoolWork.PageAsync(c, "/Admin/Certificates/Templates");
+        var templates = await WebApp.DecodedPageAsync(c, "/Admin/Certificates/Templates");
         Assert.Contains("Template \"I11 Chess Award\" saved.", templates);
         Assert.Contains("A template with this name already exists.", WebUtility.HtmlDecode(await (await WebApp.PostAsync(c, "/Admin/Certificates/SaveTemplate", template)).Content.ReadAsStringAsync()));
         var templateId = Regex.Match(SchoolWork.Row(templates, "I11 Chess Award"), @"edit=(\d+)").Groups[1].Value;
 
         // Built-in templates can be edited but not deleted.
         var builtIn = Regex.Match(SchoolWork.Row(templates, "Leave Certificate"), @"edit=(\d+)").Groups[1].Value;
-        Assert.Contains("value=\"School Leaving Certificate\"", await SchoolWork.PageAsync(c, $"/Admin/Certificates/Templates?edit={builtIn}"));
+        Assert.Contains("value=\"School Leaving Certificate\"", await WebApp.DecodedPageAsync(c, $"/Admin/Certificates/Templates?edit={builtIn}"));
         await WebApp.PostAsync(c, $"/Admin/Certificates/DeleteTemplate/{builtIn}", []);
-        templates = await SchoolWork.PageAsync(c, "/Admin/Certificates/Templates");
+        templates = await WebApp.DecodedPageAsync(c, "/Admin/Certificates/Templates");
         Assert.Contains("Built-in templates cannot be deleted; edit them instead.", templates);
         Assert.Contains("Leave Certificate", templates);
 
@@ -35,18 +35,18 @@ public sealed class CertificatesTests(WebApp web)
         issue["Input.StudentRegNo"] = "I11 C01";
         Assert.Equal("/Admin/Certificates", (await WebApp.PostAsync(c, "/Admin/Certificates/Issue", issue)).Headers.Location!.OriginalString);
 
-        var index = await SchoolWork.PageAsync(c, "/Admin/Certificates");
+        var index = await WebApp.DecodedPageAsync(c, "/Admin/Certificates");
         Assert.Matches(@"Certificate CERT-\d{5} generated for I11 Ida\.", index);
         var id = Regex.Match(index, @"alert-link"" target=""_blank"" href=""/Admin/Certificates/Print/(\d+)""").Groups[1].Value;
         Assert.NotEmpty(id);
-        var print = await SchoolWork.PageAsync(c, $"/Admin/Certificates/Print/{id}");
+        var print = await WebApp.DecodedPageAsync(c, $"/Admin/Certificates/Print/{id}");
         Assert.Contains("Award for I11 Ida", print);
         Assert.Contains("I11 Ida (I11C01), child of I11 Ivan, I11 Cert Class, won the I11 chess cup at Test School on 15 June 2026. {Unknown}", print);
 
         await WebApp.PostAsync(c, $"/Admin/Certificates/Delete/{id}", []);
-        Assert.Contains("deleted.", await SchoolWork.PageAsync(c, "/Admin/Certificates"));
+        Assert.Contains("deleted.", await WebApp.DecodedPageAsync(c, "/Admin/Certificates"));
         Assert.Equal(HttpStatusCode.NotFound, (await c.GetAsync($"/Admin/Certificates/Print/{id}")).StatusCode);
         await WebApp.PostAsync(c, $"/Admin/Certificates/DeleteTemplate/{templateId}", []);
-        Assert.Contains("Template \"I11 Chess Award\" deleted.", await SchoolWork.PageAsync(c, "/Admin/Certificates/Templates"));
+        Assert.Contains("Template \"I11 Chess Award\" deleted.", await WebApp.DecodedPageAsync(c, "/Admin/Certificates/Templates"));
     }
 }

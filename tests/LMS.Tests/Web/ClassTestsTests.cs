@@ -32,20 +32,20 @@ public sealed class ClassTestsTests(WebApp web)
             ["cells[1].StudentId"] = eve.ToString(), ["cells[1].Value"] = "A",
             ["cells[2].StudentId"] = dee.ToString(), ["cells[2].Value"] = "25",
         });
-        var marks = await SchoolWork.PageAsync(c, $"/Admin/ClassTests/Marks?testId={testId}");
+        var marks = await WebApp.DecodedPageAsync(c, $"/Admin/ClassTests/Marks?testId={testId}");
         Assert.Contains("2 saved; skipped: \"25\" is not valid (0–20 or A).", marks);
         Assert.Contains("value=\"16\"", SchoolWork.Row(marks, "I11 Dee"));
         Assert.Contains("value=\"A\"", SchoolWork.Row(marks, "I11 Eve"));
 
         // An absence counts the full 20 with nothing scored: Dee 16/20 = 80%, Eve 0%.
-        var results = await SchoolWork.PageAsync(c, $"/Admin/ClassTests/Results?classId={classId}");
+        var results = await WebApp.DecodedPageAsync(c, $"/Admin/ClassTests/Results?classId={classId}");
         Assert.Equal("1|I11 Dee I11T01|16|80", SchoolWork.Cells(SchoolWork.Row(results, "I11 Dee")));
         Assert.Equal("2|I11 Eve I11T02|A|0", SchoolWork.Cells(SchoolWork.Row(results, "I11 Eve")));
-        Assert.Equal("1|I11 Eve I11T02|A|0", SchoolWork.Cells(SchoolWork.Row(await SchoolWork.PageAsync(c, "/Admin/ClassTests/Results?studentRegNo=I11T02"), "I11 Eve")));
-        Assert.Contains("No student with registration no. \"I11T99\".", await SchoolWork.PageAsync(c, "/Admin/ClassTests/Results?studentRegNo=I11 T99"));
+        Assert.Equal("1|I11 Eve I11T02|A|0", SchoolWork.Cells(SchoolWork.Row(await WebApp.DecodedPageAsync(c, "/Admin/ClassTests/Results?studentRegNo=I11T02"), "I11 Eve")));
+        Assert.Contains("No student with registration no. \"I11T99\".", await WebApp.DecodedPageAsync(c, "/Admin/ClassTests/Results?studentRegNo=I11 T99"));
 
         await WebApp.PostAsync(c, $"/Admin/ClassTests/Delete/{testId}", []);
-        Assert.Contains("Test and its marks deleted.", await SchoolWork.PageAsync(c, $"/Admin/ClassTests/Marks?testId={testId}"));
+        Assert.Contains("Test and its marks deleted.", await WebApp.DecodedPageAsync(c, $"/Admin/ClassTests/Marks?testId={testId}"));
         Assert.Equal(HttpStatusCode.NotFound, (await WebApp.PostAsync(c, $"/Admin/ClassTests/Delete/{testId}", [])).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await WebApp.PostAsync(c, "/Admin/ClassTests/SaveMarks", new() { ["testId"] = testId.ToString() })).StatusCode);
     }

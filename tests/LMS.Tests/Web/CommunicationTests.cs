@@ -35,13 +35,10 @@ public sealed class CommunicationTests(WebApp web)
             ["Input.Username"] = "i13", ["Input.Password"] = "i13-password",
         });
 
-    private static async Task<string> Token(HttpClient c) =>
-        Regex.Match(await c.GetStringAsync("/Account/ChangePassword"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-
     private static async Task<HttpResponseMessage> AskAsync(HttpClient c, string message, int? conversationId = null)
     {
         using var req = new HttpRequestMessage(HttpMethod.Post, "/Admin/Assistant/Send") { Content = JsonContent.Create(new { message, conversationId }) };
-        req.Headers.Add("RequestVerificationToken", await Token(c));
+        req.Headers.Add("RequestVerificationToken", await WebApp.TokenAsync(c));
         return await c.SendAsync(req);
     }
 

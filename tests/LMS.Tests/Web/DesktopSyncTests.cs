@@ -104,9 +104,7 @@ public sealed class DesktopSyncTests
             {
                 await WebApp.PostAsync(dc, "/Admin/Settings/CloudSync", new() { ["ServerUrl"] = server, ["SyncKey"] = syncKey, ["Hours"] = "0" });
                 await WebApp.PostAsync(dc, action, new() { ["ServerUrl"] = server, ["SyncKey"] = syncKey });
-                var page = await dc.GetAsync("/Admin/Settings/CloudSync");
-                Assert.True(page.StatusCode == HttpStatusCode.OK, $"{action}: {page.Headers.Location}");
-                return WebUtility.HtmlDecode(await page.Content.ReadAsStringAsync());
+                return await WebApp.DecodedPageAsync(dc, "/Admin/Settings/CloudSync");
             }
 
             Assert.Contains("401", await Run("/Admin/Settings/CloudSyncTest", "not-the-key-not-the-key"));

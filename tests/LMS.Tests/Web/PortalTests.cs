@@ -24,11 +24,11 @@ public sealed class PortalTests(WebApp web)
         await WebApp.PostAsync(admin, "/Admin/Students/SetLogin", new() { ["Id"] = $"{p.Id}", ["UserName"] = $"i14-{tag}", ["Password"] = Password });
         await WebApp.PostAsync(admin, "/Admin/Subjects/Edit", new() { ["ClassId"] = $"{classId}", ["Subjects[0].Name"] = $"I14 {tag} Maths", ["Subjects[0].TotalMarks"] = "100" });
         var student = await web.SignedInAsync($"i14-{tag}", Password);
-        p = p with { SubjectId = int.Parse(Regex.Match(await Page(student, "/Student/Portal/Tests"), $"value=\"(\\d+)\">I14 {tag} Maths<").Groups[1].Value) };
+        p = p with { SubjectId = int.Parse(Regex.Match(await WebApp.PageAsync(student, "/Student/Portal/Tests"), $"value=\"(\\d+)\">I14 {tag} Maths<").Groups[1].Value) };
 
         await WebApp.PostAsync(admin, "/Admin/Attendance/Students", new() { ["date"] = Today, ["classId"] = $"{classId}", ["marks[0].Id"] = $"{p.Id}", ["marks[0].Status"] = "Present" });
         await WebApp.PostAsync(admin, "/Admin/Fees/Generate", new() { ["Mode"] = "student", ["StudentRegNo"] = p.RegistrationNo, ["Month"] = DateTime.Today.ToString("yyyy-MM"), ["DueDate"] = Today });
-        await WebApp.PostAsync(admin, "/Admin/Fees/Pay", new() { ["InvoiceId"] = Id(await Page(student, "/Student/Portal/Fees"), "Invoice"), ["Amount"] = "400", ["Date"] = Today });
+        await WebApp.PostAsync(admin, "/Admin/Fees/Pay", new() { ["InvoiceId"] = Id(await WebApp.PageAsync(student, "/Student/Portal/Fees"), "Invoice"), ["Amount"] = "400", ["Date"] = Today });
         await WebApp.PostAsync(admin, "/Admin/Homework/Save", new() { ["ClassId"] = $"{classId}", ["SubjectId"] = $"{p.SubjectId}", ["Date"] = Today, ["Details"] = $"I14 {tag} read chapter one" });
         await WebApp.PostAsync(admin, "/Admin/LiveClasses/Create", new() { ["Input.Title"] = $"I14 {tag} Live", ["Input.Audience"] = "SpecificClass", ["Input.ClassId"] = $"{classId}", ["Input.Date"] = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), ["Input.Time"] = "09:00", ["Input.DurationMinutes"] = "45" });
         var exam = await WebApp.PostAsync(admin, "/Admin/Exams/Save", new() { ["Input.Name"] = $"I14 {tag} Exam", ["Input.StartDate"] = Today, ["Input.EndDate"] = Today });
@@ -41,14 +41,6 @@ public sealed class PortalTests(WebApp web)
         return p;
     }
 
-    private static async Task<string> Page(HttpClient c, string url)
-    {
-        var r = await c.GetAsync(url);
-        var html = await r.Content.ReadAsStringAsync();
-        Assert.True(r.StatusCode == HttpStatusCode.OK, $"{url}: {(int)r.StatusCode} {html[..Math.Min(html.Length, 2000)]}");
-        return html;
-    }
-
     /// <summary>The id in the first link to the given portal action on a page.</summary>
     private static string Id(string html, string action) => Regex.Match(html, $@"/{action}(?:/|\?id=)(\d+)").Groups[1].Value;
 
@@ -59,24 +51,24 @@ public sealed class PortalTests(WebApp web)
         var p = await PupilAsync(admin, "S1");
         var c = await web.SignedInAsync("i14-S1", Password);
 
-        Assert.Contains(p.Name, await Page(c, "/Student/Portal"));
-        Assert.Contains(p.RegistrationNo, await Page(c, "/Student/Portal/AdmissionLetter"));
-        Assert.Contains("text-bg-success\">Present<", await Page(c, "/Student/Portal/Attendance"));
-        var fees = await Page(c, "/Student/Portal/Fees");
+        Assert.Contains(p.Name, await WebApp.PageAsync(c, "/Student/Portal"));
+        Assert.Contains(p.RegistrationNo, await WebApp.PageAsync(c, "/Student/Portal/AdmissionLetter"));
+        Assert.Contains("text-bg-success\">Present<", await WebApp.PageAsync(c, "/Student/Portal/Attendance"));
+        var fees = await WebApp.PageAsync(c, "/Student/Portal/Fees");
         Assert.Contains("Partial", fees);
-        Assert.Contains(p.Name, await Page(c, $"/Student/Portal/Invoice/{Id(fees, "Invoice")}"));
-        Assert.Contains("400", await Page(c, $"/Student/Portal/Receipt/{Id(fees, "Receipt")}"));
-        Assert.Contains($"I14 S1 Class", await Page(c, "/Student/Portal/Timetable"));
-        Assert.Contains("I14 S1 Exam", await Page(c, "/Student/Portal/ReportCard"));
-        Assert.Contains(p.Name, await Page(c, "/Student/Portal/ReportCard?print=true"));
-        Assert.Contains("I14 S1 Quiz", await Page(c, "/Student/Portal/Tests"));
-        Assert.Contains("I14 S1 Exam", await Page(c, "/Student/Portal/ExamResult"));
-        Assert.Contains(">75<", await Page(c, "/Student/Portal/ExamResult?" + Regex.Match(await Page(c, "/Student/Portal/Results"), @"examId=\d+").Value));
-        Assert.Contains("I14 S1 read chapter one", await Page(c, "/Student/Portal/Homework"));
-        var live = await Page(c, "/Student/Portal/LiveClasses");
+        Assert.Contains(p.Name, await WebApp.PageAsync(c, $"/Student/Portal/Invoice/{Id(fees, "Invoice")}"));
+        Assert.Contains("400", await WebApp.PageAsync(c, $"/Student/Portal/Receipt/{Id(fees, "Receipt")}"));
+        Assert.Contains($"I14 S1 Class", await WebApp.PageAsync(c, "/Student/Portal/Timetable"));
+        Assert.Contains("I14 S1 Exam", await WebApp.PageAsync(c, "/Student/Portal/ReportCard"));
+        Assert.Contains(p.Name, await WebApp.PageAsync(c, "/Student/Portal/ReportCard?print=true"));
+        Assert.Contains("I14 S1 Quiz", await WebApp.PageAsync(c, "/Student/Portal/Tests"));
+        Assert.Contains("I14 S1 Exam", await WebApp.PageAsync(c, "/Student/Portal/ExamResult"));
+        Assert.Contains(">75<", await WebApp.PageAsync(c, "/Student/Portal/ExamResult?" + Regex.Match(await WebApp.PageAsync(c, "/Student/Portal/Results"), @"examId=\d+").Value));
+        Assert.Contains("I14 S1 read chapter one", await WebApp.PageAsync(c, "/Student/Portal/Homework"));
+        var live = await WebApp.PageAsync(c, "/Student/Portal/LiveClasses");
         Assert.Contains("I14 S1 Live", live);
-        Assert.Contains("I14 S1 Live", await Page(c, $"/Student/Portal/Join/{Id(live, "Join")}"));
-        Assert.Contains("I14 S1 Quiz", await Page(c, "/Student/Portal/Results"));
+        Assert.Contains("I14 S1 Live", await WebApp.PageAsync(c, $"/Student/Portal/Join/{Id(live, "Join")}"));
+        Assert.Contains("I14 S1 Quiz", await WebApp.PageAsync(c, "/Student/Portal/Results"));
     }
 
     /// <summary>Adds a family holding the student, and returns the family's id.</summary>
@@ -97,18 +89,18 @@ public sealed class PortalTests(WebApp web)
         await WebApp.PostAsync(admin, "/Admin/Families/SetLogin", new() { ["id"] = family, ["userName"] = "i14-p1-parent", ["password"] = Password });
         var c = await web.SignedInAsync("i14-p1-parent", Password);
 
-        Assert.Contains(p.Name, await Page(c, "/Parent"));
+        Assert.Contains(p.Name, await WebApp.PageAsync(c, "/Parent"));
         var child = $"/Parent/Child/{p.Id}";
         foreach (var section in new[] { $"Attendance?month={DateTime.Today:yyyy-MM}", "Timetable", "Results", "ReportCard", "ExamResult", "AdmissionLetter" })
-            Assert.Contains(p.Name, await Page(c, $"{child}/{section}"));
-        var fees = await Page(c, $"{child}/Fees");
-        Assert.Contains(p.Name, await Page(c, $"{child}/Invoice?id={Id(fees, "Invoice")}"));
-        Assert.Contains("400", await Page(c, $"{child}/Receipt?id={Id(fees, "Receipt")}"));
-        Assert.Contains(p.Name, await Page(c, $"{child}/ReportCard?print=true"));
-        Assert.Contains("I14 P1 Quiz", await Page(c, $"{child}/Tests?subjectId={p.SubjectId}&from={Today}&to={Today}"));
-        Assert.Contains("I14 P1 read chapter one", await Page(c, $"{child}/Homework?date={Today}&subjectId={p.SubjectId}"));
-        var live = await Page(c, $"{child}/LiveClasses?filter=week");
-        Assert.Contains("I14 P1 Live", await Page(c, $"{child}/Join/{Id(live, "Join")}"));
+            Assert.Contains(p.Name, await WebApp.PageAsync(c, $"{child}/{section}"));
+        var fees = await WebApp.PageAsync(c, $"{child}/Fees");
+        Assert.Contains(p.Name, await WebApp.PageAsync(c, $"{child}/Invoice?id={Id(fees, "Invoice")}"));
+        Assert.Contains("400", await WebApp.PageAsync(c, $"{child}/Receipt?id={Id(fees, "Receipt")}"));
+        Assert.Contains(p.Name, await WebApp.PageAsync(c, $"{child}/ReportCard?print=true"));
+        Assert.Contains("I14 P1 Quiz", await WebApp.PageAsync(c, $"{child}/Tests?subjectId={p.SubjectId}&from={Today}&to={Today}"));
+        Assert.Contains("I14 P1 read chapter one", await WebApp.PageAsync(c, $"{child}/Homework?date={Today}&subjectId={p.SubjectId}"));
+        var live = await WebApp.PageAsync(c, $"{child}/LiveClasses?filter=week");
+        Assert.Contains("I14 P1 Live", await WebApp.PageAsync(c, $"{child}/Join/{Id(live, "Join")}"));
     }
 
     [Fact]
@@ -116,8 +108,8 @@ public sealed class PortalTests(WebApp web)
     {
         await web.CreateLoginAsync("i14-unlinked-student", Password, UserType.Student, "Student");
         await web.CreateLoginAsync("i14-unlinked-parent", Password, UserType.Parent, "Parent");
-        Assert.Contains("not linked to a student", await Page(await web.SignedInAsync("i14-unlinked-student", Password), "/Student/Portal"));
-        Assert.Contains("not linked to a family", await Page(await web.SignedInAsync("i14-unlinked-parent", Password), "/Parent"));
+        Assert.Contains("not linked to a student", await WebApp.PageAsync(await web.SignedInAsync("i14-unlinked-student", Password), "/Student/Portal"));
+        Assert.Contains("not linked to a family", await WebApp.PageAsync(await web.SignedInAsync("i14-unlinked-parent", Password), "/Parent"));
     }
 
     [Fact]
@@ -127,9 +119,9 @@ public sealed class PortalTests(WebApp web)
         var owner = await PupilAsync(admin, "R1");
         await FamilyAsync(admin, "I14 R1 Family", owner.RegistrationNo);
         var ownerClient = await web.SignedInAsync("i14-R1", Password);
-        var fees = await Page(ownerClient, "/Student/Portal/Fees");
+        var fees = await WebApp.PageAsync(ownerClient, "/Student/Portal/Fees");
         var (invoice, receipt) = (Id(fees, "Invoice"), Id(fees, "Receipt"));
-        var live = Id(await Page(ownerClient, "/Student/Portal/LiveClasses"), "Join");
+        var live = Id(await WebApp.PageAsync(ownerClient, "/Student/Portal/LiveClasses"), "Join");
 
         var otherClass = await WebApp.CreateClassAsync(admin, "I14 R2 Class");
         var other = await WebApp.CreateStudentAsync(admin, otherClass, "I14 R2 Pupil", "I14-R2");
@@ -140,10 +132,10 @@ public sealed class PortalTests(WebApp web)
         var student = await web.SignedInAsync("i14-R2", Password);
         foreach (var url in new[] { $"/Student/Portal/Invoice/{invoice}", $"/Student/Portal/Receipt/{receipt}", $"/Student/Portal/Join/{live}" })
             Assert.Equal(HttpStatusCode.NotFound, (await student.GetAsync(url)).StatusCode);
-        Assert.DoesNotContain("I14 R1", await Page(student, "/Student/Portal/Fees"));
+        Assert.DoesNotContain("I14 R1", await WebApp.PageAsync(student, "/Student/Portal/Fees"));
 
         var parent = await web.SignedInAsync("i14-r2-parent", Password);
-        Assert.DoesNotContain(owner.Name, await Page(parent, "/Parent"));
+        Assert.DoesNotContain(owner.Name, await WebApp.PageAsync(parent, "/Parent"));
         foreach (var url in new[] { $"/Parent/Child/{owner.Id}/Attendance", $"/Parent/Child/{owner.Id}/Fees", $"/Parent/Child/{other}/Invoice?id={invoice}", $"/Parent/Child/{other}/Receipt?id={receipt}", $"/Parent/Child/{other}/Join/{live}" })
             Assert.Equal(HttpStatusCode.NotFound, (await parent.GetAsync(url)).StatusCode);
 
@@ -161,8 +153,8 @@ public sealed class PortalTests(WebApp web)
         var family = await FamilyAsync(admin, "I14 M1 Family", "I14-M1");
         await WebApp.PostAsync(admin, "/Admin/Families/SetLogin", new() { ["id"] = family, ["userName"] = "i14-m1-parent", ["password"] = Password });
 
-        Assert.Contains("/Admin/Messages", await Page(await web.SignedInAsync("i14-M1", Password), "/Student/Portal"));
-        await Page(await web.SignedInAsync("i14-M1", Password), "/Admin/Messages");
-        await Page(await web.SignedInAsync("i14-m1-parent", Password), "/Admin/Messages");
+        Assert.Contains("/Admin/Messages", await WebApp.PageAsync(await web.SignedInAsync("i14-M1", Password), "/Student/Portal"));
+        await WebApp.PageAsync(await web.SignedInAsync("i14-M1", Password), "/Admin/Messages");
+        await WebApp.PageAsync(await web.SignedInAsync("i14-m1-parent", Password), "/Admin/Messages");
     }
 }

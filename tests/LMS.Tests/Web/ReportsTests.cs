@@ -2,9 +2,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using LMS.Domain.Enums;
-using LMS.Infrastructure.Persistence;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace LMS.Tests.Web;
@@ -20,18 +18,18 @@ public sealed class ReportsTests(WebApp web)
         var c = await web.SignedInAsync();
         var (classId, a, b, _) = await ClassWithTwoStudentsAsync(c, "list");
 
-        var index = await Html(c, "/Admin/Reports");
+        var index = await WebApp.PageAsync(c, "/Admin/Reports");
         foreach (var title in new[] { "Student Report Card", "Fee Collection Report", "Accounts Report", "Student Progress Report" })
             Assert.Contains(title, index);
 
-        var students = await Html(c, $"/Admin/Reports/Students?classId={classId}");
+        var students = await WebApp.PageAsync(c, $"/Admin/Reports/Students?classId={classId}");
         Assert.Contains("2 student(s)", students);
         Assert.Contains(a.Name, students);
-        var parents = await Html(c, $"/Admin/Reports/Parents?classId={classId}");
+        var parents = await WebApp.PageAsync(c, $"/Admin/Reports/Parents?classId={classId}");
         Assert.Contains("I12 Father of " + b.Name, parents);
         Assert.Contains("2 student(s)", parents);
 
-        var print = await Html(c, $"/Admin/Reports/Students?classId={classId}&format=print");
+        var print = await WebApp.PageAsync(c, $"/Admin/Reports/Students?classId={classId}&format=print");
         Assert.Contains("Test School", print);
         Assert.Contains("window.print()", print);
 
@@ -52,7 +50,7 @@ public sealed class ReportsTests(WebApp web)
         var (classId, a, b, className) = await ClassWithTwoStudentsAsync(c, "fees");
         Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/Fees/Generate", new()
             { ["Month"] = "2003-05", ["DueDate"] = "2003-05-10", ["Mode"] = "class", ["ClassId"] = classId.ToString() })).StatusCode);
-        var invoices = await Db(db => db.FeeInvoices.IgnoreQueryFilters().Where(i => i.Student.ClassId == classId)
+        var invoices = await web.QueryAsync(db => db.FeeInvoices.IgnoreQueryFilters().Where(i => i.Student.ClassId == classId)
             .ToDictionaryAsync(i => i.StudentId, i => (i.Id, i.Total)));
         var full = invoices[a.Id].Total;
         foreach (var (student, amount) in new[] { (a.Id, full), (b.Id, 400m) })
@@ -62,11 +60,11 @@ public sealed class ReportsTests(WebApp web)
                 ["Date"] = "2003-05-08", ["Method"] = "Cash", ["IncludeFine"] = "false",
             })).StatusCode);
 
-        var collection = await Html(c, $"/Admin/Reports/FeeCollection?from=2003-05-01&to=2003-05-31&classId={classId}");
+        var collection = await WebApp.PageAsync(c, $"/Admin/Reports/FeeCollection?from=2003-05-01&to=2003-05-31&classId={classId}");
         Assert.Contains("2 receipt(s)", collection);
         Assert.Equal((full + 400).ToString("N0"), Totals(collection)[^1]);
 
-        var status = await Html(c, "/Admin/Reports/FeeStatus?month=2003-05");
+        var status = await WebApp.PageAsync(c, "/Admin/Reports/FeeStatus?month=2003-05");
         var billed = invoices.Values.Sum(i => i.Total);
         Assert.Equal([className, "2", billed.ToString("N0"), (full + 400).ToString("N0"), (billed - full - 400).ToString("N0")], Row(status, className)[..5]);
         Assert.Equal("1", Row(status, className)[^1]);                  // one defaulter: the part payer
@@ -84,15 +82,14 @@ public sealed class ReportsTests(WebApp web)
                 ["date"] = day, ["classId"] = classId.ToString(),
                 ["marks[0].Id"] = a.Id.ToString(), ["marks[0].Status"] = sa, ["marks[1].Id"] = b.Id.ToString(), ["marks[1].Status"] = sb,
             });
-        var report = await Html(c, $"/Admin/Reports/StudentAttendance?month=2003-04&classId={classId}");
+        var report = await WebApp.PageAsync(c, $"/Admin/Reports/StudentAttendance?month=2003-04&classId={classId}");
         Assert.Equal(["2", "1", "1", "0", "4", "50%"], Totals(report)[4..]);
         Assert.Equal(["2", "0", "0", "0", "2", "100%"], Row(report, a.Name)[4..]);
 
         var empNo = "I12E-" + Guid.NewGuid().ToString("N")[..6];
-        await WebApp.PostAsync(c, "/Admin/Employees/Save", new() { ["Name"] = "I12 Staff " + empNo, ["EmployeeNo"] = empNo, ["Designation"] = "Teacher", ["JoiningDate"] = "2003-01-01" });
-        var empId = await Db(db => db.Employees.IgnoreQueryFilters().Where(e => e.EmployeeNo == empNo).Select(e => e.Id).SingleAsync());
+        var empId = await WebApp.CreateEmployeeAsync(c, "I12 Staff " + empNo, empNo, new() { ["JoiningDate"] = "2003-01-01" });
         await WebApp.PostAsync(c, "/Admin/Attendance/Employees", new() { ["date"] = "2003-04-03", ["marks[0].Id"] = empId.ToString(), ["marks[0].Status"] = "Late" });
-        var staff = await Html(c, "/Admin/Reports/StaffAttendance?month=2003-04");
+        var staff = await WebApp.PageAsync(c, "/Admin/Reports/StaffAttendance?month=2003-04");
         Assert.Equal(["0", "0", "0", "1", "1"], Row(staff, empNo)[4..9]);
         Assert.Equal("1", Totals(staff)[7]);
     }
@@ -105,12 +102,12 @@ public sealed class ReportsTests(WebApp web)
         foreach (var (head, type, amount, date) in new[] { ($"I12 Donations {tag}", "Income", "1000", "2003-06-12"), ($"I12 Rent {tag}", "Expense", "300", "2003-06-20") })
         {
             await WebApp.PostAsync(c, "/Admin/Accounts/SaveHead", new() { ["Input.Name"] = head, ["Input.Type"] = type });
-            var headId = await Db(db => db.AccountHeads.IgnoreQueryFilters().Where(h => h.Name == head).Select(h => h.Id).SingleAsync());
+            var headId = await web.QueryAsync(db => db.AccountHeads.IgnoreQueryFilters().Where(h => h.Name == head).Select(h => h.Id).SingleAsync());
             Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/Accounts/AddEntry", new()
                 { ["AccountHeadId"] = headId.ToString(), ["Type"] = type, ["Amount"] = amount, ["Date"] = date, ["Description"] = "I12 entry" })).StatusCode);
         }
 
-        var report = await Html(c, "/Admin/Reports/Accounts?from=2003-06&to=2003-06");
+        var report = await WebApp.PageAsync(c, "/Admin/Reports/Accounts?from=2003-06&to=2003-06");
         Assert.Equal(["Income", $"I12 Donations {tag}", 1000m.ToString("N0"), 1000m.ToString("N0")], Row(report, $"I12 Donations {tag}"));
         Assert.Equal(300m.ToString("N0"), Row(report, $"I12 Rent {tag}")[^1]);
         Assert.Equal(["", "Profit / (loss)", 700m.ToString("N0"), 700m.ToString("N0")], Totals(report));
@@ -122,21 +119,21 @@ public sealed class ReportsTests(WebApp web)
         var c = await web.SignedInAsync();
         var (classId, a, _, _) = await ClassWithTwoStudentsAsync(c, "exam");
         await WebApp.PostAsync(c, "/Admin/Subjects/Edit", new() { ["ClassId"] = classId.ToString(), ["Subjects[0].Name"] = "I12 Maths", ["Subjects[0].TotalMarks"] = "100" });
-        var subjectId = await Db(db => db.Subjects.IgnoreQueryFilters().Where(s => s.ClassId == classId).Select(s => s.Id).SingleAsync());
+        var subjectId = await web.QueryAsync(db => db.Subjects.IgnoreQueryFilters().Where(s => s.ClassId == classId).Select(s => s.Id).SingleAsync());
         var examName = "I12 Term " + a.Reg;
         await WebApp.PostAsync(c, "/Admin/Exams/Save", new() { ["Input.Name"] = examName, ["Input.StartDate"] = "2003-07-01", ["Input.EndDate"] = "2003-07-05" });
-        var examId = await Db(db => db.Exams.IgnoreQueryFilters().Where(e => e.Name == examName).Select(e => e.Id).SingleAsync());
+        var examId = await web.QueryAsync(db => db.Exams.IgnoreQueryFilters().Where(e => e.Name == examName).Select(e => e.Id).SingleAsync());
         await WebApp.PostAsync(c, "/Admin/Exams/Setup", new()
             { ["examId"] = examId.ToString(), ["classId"] = classId.ToString(), ["rows[0].SubjectId"] = subjectId.ToString(), ["rows[0].Included"] = "true", ["rows[0].TotalMarks"] = "100" });
         await WebApp.PostAsync(c, "/Admin/Exams/Marks", new()
             { ["examId"] = examId.ToString(), ["classId"] = classId.ToString(), ["cells[0].StudentId"] = a.Id.ToString(), ["cells[0].SubjectId"] = subjectId.ToString(), ["cells[0].Value"] = "80" });
 
-        var progress = Row(await Html(c, $"/Admin/Reports/Progress?studentRegNo={a.Reg}"), examName);
+        var progress = Row(await WebApp.PageAsync(c, $"/Admin/Reports/Progress?studentRegNo={a.Reg}"), examName);
         Assert.Equal(["01-07-2003", "Exam", examName, "80 / 100", "80%"], progress[..5]);
-        Assert.Contains(a.Reg, await Html(c, $"/Admin/Reports/ReportCard?q={a.Reg}"));
-        Assert.Contains(examName, await Html(c, $"/Admin/Reports/ReportCard?studentId={a.Id}"));
+        Assert.Contains(a.Reg, await WebApp.PageAsync(c, $"/Admin/Reports/ReportCard?q={a.Reg}"));
+        Assert.Contains(examName, await WebApp.PageAsync(c, $"/Admin/Reports/ReportCard?studentId={a.Id}"));
 
-        Assert.Contains("No student with registration no. &quot;I12-NOBODY&quot;", await Html(c, "/Admin/Reports/Progress?studentRegNo=I12-NOBODY"));
+        Assert.Contains("No student with registration no. &quot;I12-NOBODY&quot;", await WebApp.PageAsync(c, "/Admin/Reports/Progress?studentRegNo=I12-NOBODY"));
         Assert.Equal(HttpStatusCode.NotFound, (await c.GetAsync("/Admin/Reports/ReportCard?studentId=987654")).StatusCode);
     }
 
@@ -150,12 +147,12 @@ public sealed class ReportsTests(WebApp web)
         await web.CreateLoginAsync(user, "Report123", UserType.Employee, "I12 Reporter");
         var c = await web.SignedInAsync(user, "Report123");
 
-        var index = await Html(c, "/Admin/Reports");
+        var index = await WebApp.PageAsync(c, "/Admin/Reports");
         Assert.Contains("fw-semibold\">Students Info Report", index);          // the tiles, not the menu
         Assert.DoesNotContain("fw-semibold\">Fee Collection Report", index);
         foreach (var url in new[] { "FeeCollection", "FeeStatus", "StaffAttendance", "Accounts", $"Students?classId={classId}" })
             Assert.Contains("AccessDenied", (await c.GetAsync("/Admin/Reports/" + url)).Headers.Location?.OriginalString);
-        Assert.Contains("No student with registration no.", await Html(c, $"/Admin/Reports/Progress?studentRegNo={a.Reg}"));
+        Assert.Contains("No student with registration no.", await WebApp.PageAsync(c, $"/Admin/Reports/Progress?studentRegNo={a.Reg}"));
     }
 
     // ------------------------------------------------------------------ helpers
@@ -174,19 +171,6 @@ public sealed class ReportsTests(WebApp web)
             pupils.Add(new Pupil(await WebApp.CreateStudentAsync(c, classId, name, reg, new() { ["Father.Name"] = "I12 Father of " + name }), name, reg));
         }
         return (classId, pupils[0], pupils[1], className);
-    }
-
-    private async Task<T> Db<T>(Func<AppDbContext, Task<T>> read)
-    {
-        using var scope = web.App.Services.CreateScope();
-        return await read(scope.ServiceProvider.GetRequiredService<AppDbContext>());
-    }
-
-    private static async Task<string> Html(HttpClient c, string url)
-    {
-        var r = await c.GetAsync(url);
-        Assert.Equal(HttpStatusCode.OK, r.StatusCode);
-        return await r.Content.ReadAsStringAsync();
     }
 
     private static List<string> Cells(string html) =>

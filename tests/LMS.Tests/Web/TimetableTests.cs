@@ -20,7 +20,7 @@ public sealed class TimetableTests(WebApp web)
     }
 
     internal static async Task SavePeriodsAsync(HttpClient c) =>
-        Assert.Contains("period(s) saved", await AttendanceTests.FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Timetable/Periods", await PeriodFieldsAsync(c))));
+        Assert.Contains("period(s) saved", await WebApp.PostAndFollowAsync(c, "/Admin/Timetable/Periods", await PeriodFieldsAsync(c)));
 
     private static async Task<int> ClassWithSubjectAsync(HttpClient c, string className, string subject)
     {
@@ -36,7 +36,7 @@ public sealed class TimetableTests(WebApp web)
         await SavePeriodsAsync(c);
         var a = await ClassWithSubjectAsync(c, "I10 TT A", "I10 Maths");
         var b = await ClassWithSubjectAsync(c, "I10 TT B", "I10 Art");
-        var teacher = await AttendanceTests.CreateEmployeeAsync(c, "I10 Tia Teacher", "I10-TT1");
+        var teacher = await WebApp.CreateEmployeeAsync(c, "I10 Tia Teacher", "I10-TT1");
 
         var page = await c.GetStringAsync($"/Admin/Timetable?classId={a}");
         var day = Regex.Match(page, "cells\\[0\\]\\.Day\" value=\"(\\w+)\"").Groups[1].Value;
@@ -47,9 +47,9 @@ public sealed class TimetableTests(WebApp web)
             ["classId"] = classId.ToString(), ["cells[0].Day"] = day, ["cells[0].PeriodId"] = period, ["cells[0].TeacherId"] = teacher.ToString(),
             ["cells[0].SubjectId"] = Regex.Match(page, $"<option value=\"(\\d+)\">{subject}<").Groups[1].Value, ["cells[0].Room"] = "I10 R1",
         };
-        Assert.Contains("Timetable saved: 1 lesson(s)", await AttendanceTests.FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Timetable", Lesson(a, "I10 Maths"))));
+        Assert.Contains("Timetable saved: 1 lesson(s)", await WebApp.PostAndFollowAsync(c, "/Admin/Timetable", Lesson(a, "I10 Maths")));
 
-        var clash = await AttendanceTests.FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Timetable", Lesson(b, "I10 Art")));
+        var clash = await WebApp.PostAndFollowAsync(c, "/Admin/Timetable", Lesson(b, "I10 Art"));
         Assert.Contains($"Not saved. Teacher already busy: I10 Tia Teacher on {day}", clash);
 
         var periods = await PeriodFieldsAsync(c);   // a period in use cannot be removed by clearing its name
@@ -79,7 +79,7 @@ public sealed class TimetableTests(WebApp web)
 
         async Task<HttpResponseMessage> Save(Dictionary<string, string> fields, string? file = null)
         {
-            var content = new MultipartFormDataContent { { new StringContent(await AttendanceTests.TokenAsync(c)), "__RequestVerificationToken" } };
+            var content = new MultipartFormDataContent { { new StringContent(await WebApp.TokenAsync(c)), "__RequestVerificationToken" } };
             foreach (var (k, v) in fields) content.Add(new StringContent(v), k);
             if (file is not null) content.Add(new ByteArrayContent("%PDF-1.4 I10"u8.ToArray()), "Attachment", file);
             return await c.PostAsync("/Admin/Homework/Save", content);
@@ -87,7 +87,7 @@ public sealed class TimetableTests(WebApp web)
         Dictionary<string, string> Fields(string subject, string details) =>
             new() { ["Date"] = day, ["ClassId"] = cls.ToString(), ["SubjectId"] = subject, ["Details"] = details };
 
-        var added = await AttendanceTests.FollowAsync(c, await Save(Fields(science, "I10 Read page 12"), "sheet.pdf"));
+        var added = await WebApp.FollowAsync(c, await Save(Fields(science, "I10 Read page 12"), "sheet.pdf"));
         Assert.Contains("Homework added.", added);
         Assert.Contains("I10 Read page 12", added);
         var file = Regex.Match(added, "href=\"(/uploads/[^\"]+\\.pdf)\"").Groups[1].Value;
@@ -104,11 +104,11 @@ public sealed class TimetableTests(WebApp web)
         var edit = Fields(science, "I10 Read page 13");
         edit["Id"] = id;
         edit["RemoveAttachment"] = "true";
-        var updated = await AttendanceTests.FollowAsync(c, await Save(edit));
+        var updated = await WebApp.FollowAsync(c, await Save(edit));
         Assert.Contains("I10 Read page 13", updated);
         Assert.DoesNotContain(file, updated);
 
-        var deleted = await AttendanceTests.FollowAsync(c, await WebApp.PostAsync(c, "/Admin/Homework/Delete/" + id, []));
+        var deleted = await WebApp.PostAndFollowAsync(c, "/Admin/Homework/Delete/" + id, []);
         Assert.Contains("Homework deleted.", deleted);
         Assert.DoesNotContain("I10 Read page 13", deleted);
     }

@@ -77,13 +77,33 @@ public sealed class WebApp : IAsyncLifetime
         Assert.True(r.Succeeded, string.Join(" ", r.Errors));
     }
 
-    /// <summary>GETs the form page for its antiforgery token, then POSTs the fields to the action.</summary>
-    public static async Task<HttpResponseMessage> PostFormAsync(HttpClient c, string page, string action, Dictionary<string, string> fields)
+    /// <summary>Runs a query on the app's AppDbContext in a scope of its own.</summary>
+    public T Query<T>(Func<AppDbContext, T> read)
+    {
+        using var scope = App.Services.CreateScope();
+        return read(scope.ServiceProvider.GetRequiredService<AppDbContext>());
+    }
+
+    /// <summary>Runs an async query (or change) on the app's AppDbContext in a scope of its own.</summary>
+    public async Task<T> QueryAsync<T>(Func<AppDbContext, Task<T>> read)
+    {
+        using var scope = App.Services.CreateScope();
+        return await read(scope.ServiceProvider.GetRequiredService<AppDbContext>());
+    }
+
+    /// <summary>The antiforgery token of a form page (the password page by default).</summary>
+    public static async Task<string> TokenAsync(HttpClient c, string page = "/Account/ChangePassword")
     {
         var html = await (await c.GetAsync(page)).Content.ReadAsStringAsync();
         var token = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         Assert.NotEmpty(token);
-        fields["__RequestVerificationToken"] = token;
+        return token;
+    }
+
+    /// <summary>GETs the form page for its antiforgery token, then POSTs the fields to the action.</summary>
+    public static async Task<HttpResponseMessage> PostFormAsync(HttpClient c, string page, string action, Dictionary<string, string> fields)
+    {
+        fields["__RequestVerificationToken"] = await TokenAsync(c, page);
         return await c.PostAsync(action, new FormUrlEncodedContent(fields));
     }
 
@@ -102,6 +122,42 @@ public sealed class WebApp : IAsyncLifetime
     public static Task<HttpResponseMessage> PostAsync(HttpClient c, string action, Dictionary<string, string> fields) =>
         PostFormAsync(c, "/Account/ChangePassword", action, fields);
 
+    /// <summary>POSTs a multipart form with the signed-in user's antiforgery token and one file.</summary>
+    public static async Task<HttpResponseMessage> PostFileAsync(HttpClient c, string action, Dictionary<string, string> fields,
+        string fileField, string fileName, byte[] bytes)
+    {
+        var form = new MultipartFormDataContent
+        {
+            { new StringContent(await TokenAsync(c)), "__RequestVerificationToken" },
+            { new ByteArrayContent(bytes), fileField, fileName },
+        };
+        foreach (var (k, v) in fields) form.Add(new StringContent(v), k);
+        return await c.PostAsync(action, form);
+    }
+
+    /// <summary>GETs a page, asserts it answered 200 OK and returns its HTML.</summary>
+    public static async Task<string> PageAsync(HttpClient c, string url)
+    {
+        var r = await c.GetAsync(url);
+        var html = await r.Content.ReadAsStringAsync();
+        Assert.True(r.StatusCode == HttpStatusCode.OK, $"{url}: {(int)r.StatusCode} {r.Headers.Location} {html[..Math.Min(html.Length, 2000)]}");
+        return html;
+    }
+
+    /// <summary>The page as <see cref="PageAsync"/> gives it, with its HTML entities decoded.</summary>
+    public static async Task<string> DecodedPageAsync(HttpClient c, string url) => WebUtility.HtmlDecode(await PageAsync(c, url));
+
+    /// <summary>Asserts a redirect and returns the page it leads to (with its TempData message).</summary>
+    public static async Task<string> FollowAsync(HttpClient c, HttpResponseMessage r)
+    {
+        Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
+        return await PageAsync(c, r.Headers.Location!.OriginalString);
+    }
+
+    /// <summary>Posts, then opens the page the action redirects to, where its message shows.</summary>
+    public static async Task<string> PostAndFollowAsync(HttpClient c, string action, Dictionary<string, string> fields) =>
+        await FollowAsync(c, await PostAsync(c, action, fields));
+
     /// <summary>Adds a class through Classes/Save and returns its id.</summary>
     public static async Task<int> CreateClassAsync(HttpClient c, string name, decimal monthlyFee = 0)
     {
@@ -117,6 +173,17 @@ public sealed class WebApp : IAsyncLifetime
         var r = await PostAsync(c, "/Admin/Students/Save", fields);
         Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
         return int.Parse(r.Headers.Location!.OriginalString.Split('/', '?', '=').Last());
+    }
+
+    /// <summary>Adds an employee through Employees/Save and returns its id.</summary>
+    public static async Task<int> CreateEmployeeAsync(HttpClient c, string name, string employeeNo, Dictionary<string, string>? more = null)
+    {
+        var fields = new Dictionary<string, string>
+            { ["Name"] = name, ["EmployeeNo"] = employeeNo, ["Designation"] = "Teacher", ["JoiningDate"] = "2026-01-01", ["MonthlySalary"] = "0" };
+        foreach (var (k, v) in more ?? []) fields[k] = v;
+        var r = await PostAsync(c, "/Admin/Employees/Save", fields);
+        Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
+        return int.Parse(r.Headers.Location!.OriginalString.Split('/').Last());
     }
 }
 
