@@ -1,4 +1,5 @@
 using LMS.Application.Abstractions;
+using LMS.Domain.Authorization;
 using LMS.Domain.Entities;
 using LMS.Domain.Identity;
 using LMS.Infrastructure;
@@ -25,6 +26,19 @@ public static class LmsHost
 {
     /// <summary>The built-in roles; they can't be deleted.</summary>
     public static readonly string[] Roles = ["Admin", "Principal", "Management Staff", "Accountant", "Teacher", "Student", "Parent"];
+
+    /// <summary>The permissions a built-in staff role starts with when it is created; the admin changes them under Roles.</summary>
+    public static readonly Dictionary<string, string[]> DefaultPermissions = new()
+    {
+        ["Principal"] = [.. Permissions.All],
+        ["Management Staff"] = [.. Permissions.Modules.Select(m => Permissions.View(m.Module))],
+        ["Accountant"] = [Permissions.Dashboard.View, Permissions.Students.View, Permissions.Accounts.View, Permissions.Accounts.Manage,
+            Permissions.Fees.View, Permissions.Fees.Manage, Permissions.Salary.View, Permissions.Salary.Manage, Permissions.Reports.View],
+        ["Teacher"] = [Permissions.Dashboard.View, Permissions.Classes.View, Permissions.Subjects.View, Permissions.Attendance.View, Permissions.Attendance.Manage,
+            Permissions.Timetable.View, Permissions.Homework.View, Permissions.Homework.Manage, Permissions.Behaviour.View, Permissions.Behaviour.Manage,
+            Permissions.QuestionBank.View, Permissions.QuestionBank.Manage, Permissions.Messaging.View, Permissions.LiveClasses.View, Permissions.LiveClasses.Manage,
+            Permissions.Exams.View, Permissions.Exams.Manage, Permissions.ClassTests.View, Permissions.ClassTests.Manage],
+    };
 
     /// <summary>
     /// Returns the configured app. <paramref name="configure"/> runs before any configuration is
@@ -136,7 +150,12 @@ public static class LmsHost
         var roles = sp.GetRequiredService<RoleManager<ApplicationRole>>();
         foreach (var role in Roles)
             if (!await roles.RoleExistsAsync(role))
-                await roles.CreateAsync(new ApplicationRole(role, isSystem: true));
+            {
+                var created = new ApplicationRole(role, isSystem: true);
+                await roles.CreateAsync(created);
+                foreach (var permission in DefaultPermissions.GetValueOrDefault(role, []))
+                    await roles.AddClaimAsync(created, new System.Security.Claims.Claim(Permissions.ClaimType, permission));
+            }
 
         var users = sp.GetRequiredService<UserManager<ApplicationUser>>();
         if (config["Seed:SchoolName"] is { Length: > 0 } schoolName

@@ -149,7 +149,7 @@ public static class Navigation
 
         new("Fees", "bi-cash-coin", "Fees",
         [
-            new("Generate Fees Invoice", "Fees", "Generate"),
+            new("Generate Fees Invoice", "Fees", "Generate", Manage: true),
             new("All Invoices", "Fees", "Invoices"),
             new("Collect Fees", "Fees", "Collect"),
             new("Fees Paid Slip", "Fees", "Receipts"),
@@ -198,7 +198,7 @@ public static class Navigation
         [
             new("Subject Chapters", "QuestionBank", "Chapters"),
             new("Question Bank", "QuestionBank", "Questions"),
-            new("Create Question Paper", "QuestionBank", "CreatePaper"),
+            new("Create Question Paper", "QuestionBank", "CreatePaper", Manage: true),
             new("All Papers", "QuestionBank", "Papers")
         ], Area: "Admin"),
 
