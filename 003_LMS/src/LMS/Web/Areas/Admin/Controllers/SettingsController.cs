@@ -359,7 +359,8 @@ public class SettingsController : Controller
         ViewData["Title"] = "Account Settings";
         return View(new RegionalViewModel
         {
-            TimeZoneId = setting.TimeZoneId,
+            // The list holds the host's ids (IANA off Windows), so the default Windows id is shown as its IANA match.
+            TimeZoneId = OperatingSystem.IsWindows() || !TimeZoneInfo.TryConvertWindowsIdToIanaId(setting.TimeZoneId, out var listedId) ? setting.TimeZoneId : listedId,
             CurrencyCode = setting.CurrencyCode,
             CurrencySymbol = setting.CurrencySymbol
         });
