@@ -120,7 +120,7 @@ public sealed class AccountTests(WebApp web)
         await web.CreateLoginAsync("teacher1", "Teacher123", UserType.Employee, "Teacher");
         var c = web.Client();
         await WebApp.SignInAsync(c, "teacher1", "Teacher123");
-        var r = await c.GetAsync("/Admin/Students");
+        var r = await c.GetAsync("/Admin/Accounts/Statement");
         Assert.StartsWith("/Account/AccessDenied", r.Headers.Location!.PathAndQuery());
         Assert.Contains("Access denied", await (await c.GetAsync("/Account/AccessDenied")).Content.ReadAsStringAsync());
     }

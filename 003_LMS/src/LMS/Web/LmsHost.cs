@@ -34,9 +34,10 @@ public static class LmsHost
         ["Management Staff"] = [.. Permissions.Modules.Select(m => Permissions.View(m.Module))],
         ["Accountant"] = [Permissions.Dashboard.View, Permissions.Students.View, Permissions.Accounts.View, Permissions.Accounts.Manage,
             Permissions.Fees.View, Permissions.Fees.Manage, Permissions.Salary.View, Permissions.Salary.Manage, Permissions.Reports.View],
-        ["Teacher"] = [Permissions.Dashboard.View, Permissions.Classes.View, Permissions.Subjects.View, Permissions.Attendance.View, Permissions.Attendance.Manage,
-            Permissions.Timetable.View, Permissions.Homework.View, Permissions.Homework.Manage, Permissions.Behaviour.View, Permissions.Behaviour.Manage,
-            Permissions.QuestionBank.View, Permissions.QuestionBank.Manage, Permissions.Messaging.View, Permissions.LiveClasses.View, Permissions.LiveClasses.Manage,
+        ["Teacher"] = [Permissions.Dashboard.View, Permissions.Students.View, Permissions.Classes.View, Permissions.Subjects.View,
+            Permissions.Attendance.View, Permissions.Attendance.Manage, Permissions.Timetable.View, Permissions.Homework.View,
+            Permissions.Homework.Manage, Permissions.Behaviour.View, Permissions.Behaviour.Manage, Permissions.QuestionBank.View,
+            Permissions.QuestionBank.Manage, Permissions.Messaging.View, Permissions.LiveClasses.View, Permissions.LiveClasses.Manage,
             Permissions.Exams.View, Permissions.Exams.Manage, Permissions.ClassTests.View, Permissions.ClassTests.Manage],
     };
 
