@@ -131,6 +131,19 @@ public sealed class AccountTests(WebApp web)
         var c = web.Client();
         Assert.Equal("Healthy", await c.GetStringAsync("/health"));
         Assert.Equal(HttpStatusCode.OK, (await c.GetAsync("/download")).StatusCode);
+        // An installer put in the downloads folder with its manifest entry is listed and served;
+        // an entry whose file is missing is left out.
+        var downloads = Path.Combine(web.Dir, "downloads");
+        File.WriteAllText(Path.Combine(downloads, "lms-setup.exe"), "installer");
+        File.WriteAllText(Path.Combine(downloads, "manifest.json"), """
+            {"product":"LMS","version":"1.0","released":"2026-12-01","files":[
+              {"os":"Windows","arch":"x64","kind":"exe","label":"Setup for Windows","file":"lms-setup.exe","size":9,"sha256":"-","version":"1.0"},
+              {"os":"Linux","arch":"x64","kind":"deb","label":"Package for Linux","file":"missing.deb","size":1,"sha256":"-","version":"1.0"}]}
+            """);
+        var page = await c.GetStringAsync("/download");
+        Assert.Contains("Setup for Windows", page);
+        Assert.DoesNotContain("Package for Linux", page);
+        Assert.Equal("installer", await c.GetStringAsync("/downloads/lms-setup.exe"));
         Assert.Equal(HttpStatusCode.OK, (await c.GetAsync("/Home/Error")).StatusCode);
     }
 }

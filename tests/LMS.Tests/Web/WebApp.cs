@@ -30,6 +30,7 @@ public sealed class WebApp : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
+        Directory.CreateDirectory(Path.Combine(Dir, "downloads"));
         App = LmsHost.Build([], b =>
         {
             b.Environment.EnvironmentName = "Production";
@@ -40,6 +41,7 @@ public sealed class WebApp : IAsyncLifetime
                 ["ConnectionStrings:DefaultConnection"] = $"Data Source={Path.Combine(Dir, "lms.db")}",
                 ["Storage:Root"] = Path.Combine(Dir, "data"),
                 ["DataProtection:KeysPath"] = Path.Combine(Dir, "keys"),
+                ["Downloads:Path"] = Path.Combine(Dir, "downloads"),
                 ["Seed:SchoolName"] = "Test School",
                 ["Seed:AdminEmail"] = AdminEmail,
                 ["Seed:AdminPassword"] = AdminPassword,
