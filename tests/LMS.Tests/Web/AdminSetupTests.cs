@@ -41,9 +41,11 @@ public sealed class AdminSetupTests(WebApp web)
         var missing = await WebApp.PostAsync(c, "/Admin/Settings/AddBank", new() { ["Input.Name"] = "I7 No Account Bank" });
         Assert.Contains("The Account number field is required.", await missing.Content.ReadAsStringAsync());
 
-        Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/Settings/AddBank",
-            new() { ["Input.Name"] = "I7 Bank", ["Input.AccountNumber"] = "I7-0001" })).StatusCode);
-        Assert.Contains("I7-0001", await WebApp.DecodedPageAsync(c, "/Admin/Settings/Banks"));
+        Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostFileAsync(c, "/Admin/Settings/AddBank",
+            new() { ["Input.Name"] = "I7 Bank", ["Input.AccountNumber"] = "I7-0001" }, "Input.Logo", "bank.png", [137, 80, 78, 71])).StatusCode);
+        var banks = await WebApp.DecodedPageAsync(c, "/Admin/Settings/Banks");
+        Assert.Contains("I7-0001", banks);
+        Assert.Equal(HttpStatusCode.OK, (await c.GetAsync(Regex.Match(banks, "<img src=\"(/uploads/[^\"]+)\" alt=\"\" width=\"32\"").Groups[1].Value)).StatusCode);
         Assert.DoesNotContain("I7 No Account Bank", await WebApp.DecodedPageAsync(c, "/Admin/Settings/Banks"));
 
         var id = web.Query(db => db.Banks.IgnoreQueryFilters().Single(b => b.AccountNumber == "I7-0001" && !b.IsDeleted).Id);
@@ -136,6 +138,7 @@ public sealed class AdminSetupTests(WebApp web)
     public async Task Roles_are_created_and_deleted_but_not_duplicated_and_built_in_ones_stay()
     {
         var c = await web.SignedInAsync();
+        Assert.Contains("Fees.Manage", await WebApp.DecodedPageAsync(c, "/Admin/Roles/Create"));
         var role = new Dictionary<string, string> { ["Name"] = "I7 Clerk", ["Description"] = "Front desk" };
         Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/Roles/Save", new(role) { ["Selected"] = "Fees.Manage" })).StatusCode);
         var id = web.Query(db => db.Roles.Single(r => r.Name == "I7 Clerk").Id);
@@ -213,6 +216,8 @@ public sealed class AdminSetupTests(WebApp web)
     public async Task Classes_are_created_edited_and_deleted_with_their_checks()
     {
         var c = await web.SignedInAsync();
+        var teacher = await WebApp.CreateEmployeeAsync(c, "I7 Class Teacher", "I7-CT1");
+        Assert.Contains("I7 Class Teacher", await WebApp.DecodedPageAsync(c, "/Admin/Classes/Create"));
         var r = await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Name"] = "I7 Grade 1", ["MonthlyFee"] = "1500" });
         // A new class goes straight on to its subjects.
         Assert.Matches(@"^/Admin/Subjects/Edit/\d+$", r.Headers.Location!.PathAndQuery());
@@ -223,11 +228,15 @@ public sealed class AdminSetupTests(WebApp web)
         Assert.Contains("A class with this name already exists.", await (await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Name"] = " I7 Grade 1 " })).Content.ReadAsStringAsync());
 
         Assert.Contains("value=\"I7 Grade 1\"", await WebApp.DecodedPageAsync(c, $"/Admin/Classes/Edit/{id}"));
-        await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Id"] = id.ToString(), ["Name"] = "I7 Grade One", ["MonthlyFee"] = "1750" });
-        Assert.Contains("I7 Grade One", await WebApp.DecodedPageAsync(c, "/Admin/Classes"));
+        Assert.Contains("Choose a teacher from the list.", await (await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Id"] = id.ToString(), ["Name"] = "I7 Grade One", ["ClassTeacherId"] = "987654" })).Content.ReadAsStringAsync());
+        await WebApp.PostAsync(c, "/Admin/Classes/Save", new() { ["Id"] = id.ToString(), ["Name"] = "I7 Grade One", ["MonthlyFee"] = "1750", ["ClassTeacherId"] = teacher.ToString() });
+        Assert.Matches("I7 Grade One</h2>\\s*<div[^>]*><i[^>]*></i>I7 Class Teacher</div>", await WebApp.DecodedPageAsync(c, "/Admin/Classes"));
 
         var full = await WebApp.CreateClassAsync(c, "I7 Full Class");
-        await WebApp.CreateStudentAsync(c, full, "I7 Pupil", "I7-S-1");
+        await WebApp.CreateStudentAsync(c, full, "I7 Pupil", "I7-S-1", new() { ["Gender"] = "Female" });
+        await WebApp.PostAsync(c, "/Admin/Subjects/Edit", new() { ["ClassId"] = full.ToString(), ["Subjects[0].Name"] = "I7 Art", ["Subjects[0].TotalMarks"] = "50" });
+        Assert.Matches("I7 Full Class</h2>(?s:.*?)Students: <span class=\"fw-semibold\">1</span> <span class=\"small text-muted\">\\(0 boys, 1 girls\\)</span></div>\\s*<div>Subjects: <span class=\"fw-semibold\">1<",
+            await WebApp.DecodedPageAsync(c, "/Admin/Classes"));
         await WebApp.PostAsync(c, $"/Admin/Classes/Delete/{full}", new());
         Assert.Contains("\"I7 Full Class\" has 1 student(s).", await WebApp.DecodedPageAsync(c, "/Admin/Classes"));
 

@@ -43,6 +43,17 @@ public sealed class CertificatesTests(WebApp web)
         Assert.Contains("Award for I11 Ida", print);
         Assert.Contains("I11 Ida (I11C01), child of I11 Ivan, I11 Cert Class, won the I11 chess cup at Test School on 15 June 2026. {Unknown}", print);
 
+        // A staff template goes to an employee by employee no.
+        await WebApp.CreateEmployeeAsync(c, "I11 Jon", "I11-CE1");
+        var staff = new Dictionary<string, string> { ["Input.TemplateId"] = Regex.Match(SchoolWork.Row(templates, "Experience Certificate"), @"edit=(\d+)").Groups[1].Value, ["Input.EmployeeNo"] = "I11-CE9", ["Input.Date"] = "2026-06-15" };
+        Assert.Contains("Enter an existing employee no.", await (await WebApp.PostAsync(c, "/Admin/Certificates/Issue", staff)).Content.ReadAsStringAsync());
+        staff["Input.EmployeeNo"] = "I11-CE1";
+        await WebApp.PostAsync(c, "/Admin/Certificates/Issue", staff);
+        var staffIndex = await WebApp.DecodedPageAsync(c, "/Admin/Certificates");
+        Assert.Contains("generated for I11 Jon.", staffIndex);
+        var staffId = Regex.Match(staffIndex, @"alert-link"" target=""_blank"" href=""/Admin/Certificates/Print/(\d+)""").Groups[1].Value;
+        Assert.Contains("I11 Jon has served Test School as Teacher.", await WebApp.DecodedPageAsync(c, $"/Admin/Certificates/Print/{staffId}"));
+
         await WebApp.PostAsync(c, $"/Admin/Certificates/Delete/{id}", []);
         Assert.Contains("deleted.", await WebApp.DecodedPageAsync(c, "/Admin/Certificates"));
         Assert.Equal(HttpStatusCode.NotFound, (await c.GetAsync($"/Admin/Certificates/Print/{id}")).StatusCode);

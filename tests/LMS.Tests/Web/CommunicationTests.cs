@@ -93,6 +93,13 @@ public sealed class CommunicationTests(WebApp web)
             Assert.Equal("/Admin/Sms/Log", send.Headers.Location!.OriginalString);
             var sms = Assert.Single(SmsTo("I13 notice"));
             Assert.Equal(("+923001234567", "I13 notice for I13 Sana of I13 SMS Class"), (sms.To, sms.Message));
+            Assert.Contains("I13 SMS Class", await WebApp.PageAsync(c, "/Admin/Sms"));
+            // The whole school and the staff, each with the recipient's name filled in.
+            await WebApp.CreateEmployeeAsync(c, "I13 Sami", "I13-SMS-E1", new() { ["Mobile"] = "0333 7654321" });
+            foreach (var audience in new[] { "students", "staff" })
+                await WebApp.PostAsync(c, "/Admin/Sms/Send", new() { ["Input.Audience"] = audience, ["Input.Message"] = $"I13 {audience} notice for {{Name}}" });
+            Assert.Equal("+923001234567", Assert.Single(SmsTo("I13 students notice for I13 Sana")).To);
+            Assert.Equal("+923337654321", Assert.Single(SmsTo("I13 staff notice for I13 Sami")).To);
 
             await WebApp.PostAsync(c, "/Admin/Fees/Generate", new()
             {
@@ -146,6 +153,22 @@ public sealed class CommunicationTests(WebApp web)
             ["Input.Date"] = at.ToString("yyyy-MM-dd"), ["Input.Time"] = at.ToString("HH:mm"), ["Input.DurationMinutes"] = "45",
         };
         Assert.Contains("Enter the full meeting link", await (await WebApp.PostAsync(c, "/Admin/LiveClasses/Create", fields)).Content.ReadAsStringAsync());
+        // An outside link for one student or one member of staff, each found by number.
+        var classId = await WebApp.CreateClassAsync(c, "I13 Live Class");
+        await WebApp.CreateStudentAsync(c, classId, "I13 Lina", "I13-LIVE-1");
+        await WebApp.CreateEmployeeAsync(c, "I13 Tariq", "I13-LIVE-E1");
+        foreach (var (audience, field, number) in new[] { ("SpecificStudent", "Input.StudentRegNo", "I13-LIVE-1"), ("SpecificTeacher", "Input.EmployeeNo", "I13-LIVE-E1") })
+        {
+            var one = new Dictionary<string, string>(fields) { ["Input.Title"] = "I13 " + audience, ["Input.Audience"] = audience, ["Input.JoinUrl"] = "https://meet.example/i13" };
+            Assert.Contains(field == "Input.StudentRegNo" ? "Enter an existing registration no." : "Enter an existing employee no.",
+                await (await WebApp.PostAsync(c, "/Admin/LiveClasses/Create", one)).Content.ReadAsStringAsync());
+            one[field] = number;
+            Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/LiveClasses/Create", one)).StatusCode);
+        }
+        var links = await c.GetStringAsync("/Admin/LiveClasses");
+        Assert.Matches(@"I13 SpecificStudent</div>(?:(?!</tr>)[\s\S])*?href=""https://meet.example/i13""", links);
+        Assert.Matches(@"I13 SpecificTeacher</div>(?:(?!</tr>)[\s\S])*?href=""https://meet.example/i13""", links);
+
         fields["Input.UseBuiltInRoom"] = "true";
         Assert.Equal(HttpStatusCode.Redirect, (await WebApp.PostAsync(c, "/Admin/LiveClasses/Create", fields)).StatusCode);
 
@@ -169,6 +192,8 @@ public sealed class CommunicationTests(WebApp web)
         await WebApp.PostAsync(c, "/Admin/Assistant/Settings", new() { ["Provider"] = "Anthropic", ["Model"] = "stub-model", ["ApiKey"] = "i13-key" });
         try
         {
+            Assert.Contains("value=\"stub-model\"", await WebApp.PageAsync(c, "/Admin/Assistant/Settings"));
+            Assert.Contains("AI Assistant", await WebApp.PageAsync(c, "/Admin/Assistant"));
             await Gateway(c, "Http", new Uri(stub, "/sms/send").ToString());
             var reply = await (await AskAsync(c, "Which classes are there? Use list_classes.")).Content.ReadFromJsonAsync<JsonElement>();
             Assert.Matches(@"(?s)list_classes returned: .*I13 Bot Class", reply.GetProperty("message").GetProperty("content").GetString());

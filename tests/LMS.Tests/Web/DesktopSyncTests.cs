@@ -36,6 +36,16 @@ public sealed class DesktopSyncTests
             Assert.Equal(30, kept.Count);
             Assert.Equal($"lms-{DateTime.Today:yyyyMMdd}.db", kept[^1]);
             Assert.Equal("lms-20010107.db", kept[0]);
+
+            // A start that cannot listen (its port taken) writes the failure to desktop.log.
+            using var taken = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            taken.Start();
+            using var failed = Process.Start(DesktopStart(home, ((IPEndPoint)taken.LocalEndpoint).Port))!;
+            failed.BeginOutputReadLine();
+            failed.BeginErrorReadLine();
+            await failed.WaitForExitAsync().WaitAsync(TimeSpan.FromMinutes(2));
+            Assert.Equal(1, failed.ExitCode);
+            Assert.Contains("FAILED", File.ReadAllText(Path.Combine(data, "desktop.log")));
         }
         finally
         {
@@ -47,19 +57,9 @@ public sealed class DesktopSyncTests
     /// signs in as the first admin, runs <paramref name="check"/>, then stops the program.</summary>
     private static async Task StartDesktopAsync(string home, Func<HttpClient, Task> check)
     {
-        var testBin = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-        var root = new DirectoryInfo(testBin);
-        while (!File.Exists(Path.Combine(root.FullName, "LMS.slnx"))) root = root.Parent!;
-        var configuration = Path.GetFileName(Path.GetDirectoryName(testBin))!;
-        var program = Path.Combine(root.FullName, "002_LMSDesktop", "src", "bin", configuration, Path.GetFileName(testBin), "LMS.Desktop.dll");
-
         int port;
         using (var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0)) { probe.Start(); port = ((IPEndPoint)probe.LocalEndpoint).Port; }
-        var start = new ProcessStartInfo("dotnet", $"\"{program}\"") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = home };
-        start.Environment["XDG_DATA_HOME"] = home; // the local application data folder on Linux
-        start.Environment["LMS_DESKTOP_HEADLESS"] = "1";
-        start.Environment["LMS_DESKTOP_PORT"] = port.ToString();
-        using var process = Process.Start(start)!;
+        using var process = Process.Start(DesktopStart(home, port))!;
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         try
@@ -81,6 +81,21 @@ public sealed class DesktopSyncTests
             process.Kill(true);
             await process.WaitForExitAsync();
         }
+    }
+
+    /// <summary>The built desktop program, headless on the given port, with its local data under <paramref name="home"/>.</summary>
+    private static ProcessStartInfo DesktopStart(string home, int port)
+    {
+        var testBin = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+        var root = new DirectoryInfo(testBin);
+        while (!File.Exists(Path.Combine(root.FullName, "LMS.slnx"))) root = root.Parent!;
+        var configuration = Path.GetFileName(Path.GetDirectoryName(testBin))!;
+        var program = Path.Combine(root.FullName, "002_LMSDesktop", "src", "bin", configuration, Path.GetFileName(testBin), "LMS.Desktop.dll");
+        var start = new ProcessStartInfo("dotnet", $"\"{program}\"") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = home };
+        start.Environment["XDG_DATA_HOME"] = home; // the local application data folder on Linux
+        start.Environment["LMS_DESKTOP_HEADLESS"] = "1";
+        start.Environment["LMS_DESKTOP_PORT"] = port.ToString();
+        return start;
     }
 
     [Fact]

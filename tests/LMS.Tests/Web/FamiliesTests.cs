@@ -15,6 +15,8 @@ public sealed class FamiliesTests(WebApp web)
         var edit = r.Headers.Location!.OriginalString;
         var id = edit.Split('/').Last();
         Assert.Contains("I8 Khan Family", await (await c.GetAsync("/Admin/Families?q=I8%20Khan")).Content.ReadAsStringAsync());
+        await WebApp.PostAsync(c, "/Admin/Families/Save", new() { ["Id"] = id, ["Name"] = "I8 Khan Household", ["Phone"] = "0300" });
+        Assert.Contains("I8 Khan Household", await WebApp.DecodedPageAsync(c, edit));
 
         var cls = await WebApp.CreateClassAsync(c, "I8 Family Class");
         var student = await WebApp.CreateStudentAsync(c, cls, "I8 Bilal", "I8-0401");

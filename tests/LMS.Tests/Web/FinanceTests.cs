@@ -13,11 +13,11 @@ public sealed class FinanceTests(WebApp web)
     private static string N(decimal amount) => amount.ToString("N0");
     private static readonly string April = new DateOnly(2030, 4, 1).ToString("MMMM yyyy");
 
-    private static Task<HttpResponseMessage> Generate(HttpClient c, int classId, string month) =>
+    private static Task<HttpResponseMessage> Generate(HttpClient c, int classId, string month, int? bankId = null) =>
         WebApp.PostAsync(c, "/Admin/Fees/Generate", new()
         {
             ["Month"] = month, ["DueDate"] = month + "-10", ["LateFine"] = "0", ["CarryForward"] = "true",
-            ["Mode"] = "class", ["ClassId"] = classId.ToString(),
+            ["Mode"] = "class", ["ClassId"] = classId.ToString(), ["BankId"] = bankId?.ToString() ?? "",
         });
 
     [Fact]
@@ -66,8 +66,11 @@ public sealed class FinanceTests(WebApp web)
         Assert.Contains("0 invoice(s) generated", again);
         Assert.Contains("1 student(s) already had one.", again);
 
-        // February carries January's unpaid 2300 forward: 2000 + 2300 = 4300.
-        print = await WebApp.FollowAsync(c, await Generate(c, cls, "2030-02"));
+        // February carries January's unpaid 2300 forward: 2000 + 2300 = 4300, printed with the school's bank.
+        await WebApp.PostAsync(c, "/Admin/Settings/AddBank", new() { ["Input.Name"] = "I9 Bank", ["Input.AccountNumber"] = "I9-ACC-77" });
+        var bank = await web.QueryAsync(db => db.Banks.IgnoreQueryFilters().Where(b => b.AccountNumber == "I9-ACC-77").Select(b => b.Id).FirstAsync());
+        print = await WebApp.FollowAsync(c, await Generate(c, cls, "2030-02", bank));
+        Assert.Contains("I9-ACC-77", print);
         Assert.Contains("Previous balance", print);
         Assert.Contains(N(4300), print);
         var invoices = await web.QueryAsync(db => db.FeeInvoices.IgnoreQueryFilters().Where(i => i.StudentId == student).OrderBy(i => i.Month).ToListAsync());

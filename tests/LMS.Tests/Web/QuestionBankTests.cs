@@ -39,6 +39,7 @@ public sealed class QuestionBankTests(WebApp web)
         Assert.DoesNotContain("I11 Define speed.", await WebApp.DecodedPageAsync(c, $"/Admin/QuestionBank/Questions?{subject}&chapterId={motion}"));
         Assert.Contains("I11 Explain refraction.", await WebApp.DecodedPageAsync(c, $"/Admin/QuestionBank/Edit/{ids[2]}"));
 
+        Assert.Contains("I11 Explain refraction.", await WebApp.DecodedPageAsync(c, $"/Admin/QuestionBank/CreatePaper?{subject}"));
         // Picked by hand: the MCQ (2) and the long question (5) make 7 marks.
         var paper = new Dictionary<string, string> { ["ClassId"] = classId.ToString(), ["SubjectId"] = subjects[0].ToString(), ["Title"] = "I11 Picked Paper", ["Date"] = "2026-06-01", ["DurationMinutes"] = "45", ["Mode"] = "manual" };
         Assert.Contains("No questions were picked for the paper.", await (await WebApp.PostAsync(c, "/Admin/QuestionBank/CreatePaper", paper)).Content.ReadAsStringAsync());

@@ -27,6 +27,7 @@ public sealed class SuperTests(WebApp web)
     public async Task A_new_institute_gets_its_defaults_and_its_admin_sees_only_its_own_data()
     {
         var owner = await web.SignedInAsync(WebApp.OwnerEmail, WebApp.OwnerPassword);
+        Assert.Contains("AdminUserName", await WebApp.PageAsync(owner, "/Super/Institutes/Create"));
         var (id, name, adminUser) = await CreateInstituteAsync(owner);
         Assert.Equal(SystemHeads.Defaults(id).Count(), await web.QueryAsync(db => db.AccountHeads.IgnoreQueryFilters().CountAsync(h => h.SchoolId == id)));
         Assert.Equal(1, await web.QueryAsync(db => db.SchoolSettings.IgnoreQueryFilters().CountAsync(s => s.SchoolId == id)));
